@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LORBEREL.Common;
+using LORBEREL.Common.Dom;
+using LORBEREL.Common.Formatters.Scale;
+using LORBEREL.Core.ScaleMarkingOperations;
+using LORBEREL.Core.Visuals;
+
+namespace LORBEREL.Core.BuildersV2
+{
+	public class TimelineScaleMarkingsVisualBuilder : TimelineElementVisualBuilder
+	{
+		private readonly LayoutHints layoutHints;
+		private readonly IScaleFormatter scaleMarkingsFormatter;
+		private readonly TimebandScaleVisual timebandScaleVisual;
+		private readonly List<KeyValuePair<DateTimeRange, bool>> scaleMarkingIntervals;
+
+		/// <summary>
+		/// Everything that depends only on the layout range is computed once here, so each call to
+		/// CreateVisual adds segments to the same TimebandScaleVisual instance.
+		/// </summary>
+		public TimelineScaleMarkingsVisualBuilder(LayoutHints layoutHints, ITimescaleOperations timescaleOperations, IScaleMarkingOperations scaleMarkinsOperations, IScaleFormatter scaleMarkingsFormatter)
+		{
+			this.layoutHints = layoutHints;
+			this.scaleMarkingsFormatter = scaleMarkingsFormatter;
+
+			var layoutDateTimeRange = layoutHints.ScaleTransformationFactory.FullScaleDateTimeRange;
+            timebandScaleVisual = new TimebandScaleVisual()
+			{
+				Range = layoutDateTimeRange,
+			};
+			scaleMarkingIntervals = scaleMarkinsOperations.GetScaleMarkingIntervals(layoutDateTimeRange);
+			var intervals = timescaleOperations.GetIntervals(layoutDateTimeRange);
+			// Active and inactive intervals are counted separately because each kind gets its own
+			// segment scale transformation, built from both counts.
+			var activeCount = intervals.Count(_ => _.Value);
+			var inactiveCount = intervals.Count - activeCount;
+			timebandScaleVisual.ActiveScaleTransformation = layoutHints.ScaleTransformationFactory.GetSegmentScaleTransformation(true, activeCount, inactiveCount);
+			timebandScaleVisual.InactiveScaleTransformation = layoutHints.ScaleTransformationFactory.GetSegmentScaleTransformation(false, activeCount, inactiveCount);
+		}
+
+		public TimebandScaleVisual CreateVisual(TimelineDocument timelineDocument, BuilderParameters builderParameters)
+		{
+			// Indexes start at 1 and are appended to the generated ids, so text and tick names
+			// stay distinct per segment; the separator line gets no name.
+			var segmentIndex = 1;
+			var style = timelineDocument.Style.TimebandStyle;
+			var separatorColor = GetSeparatorColor(style.ScaleStyle);
+			foreach (var interval in scaleMarkingIntervals)
+			{
+				var stringFormat = scaleMarkingsFormatter.GetStringFormat(interval.Key);
+				var scaleMarkingSegment = CreateTimebandScaleSegmentVisual(interval, stringFormat, segmentIndex, separatorColor);
+				segmentIndex++;
+				PopulateTextVisualStyleAndDataContext(builderParameters, scaleMarkingSegment.Text, style.ScaleStyle);
+				// The segment text takes the band shape background as its foreground color, not a
+				// color from the scale style.
+				scaleMarkingSegment.Text.ForegroundColor = style.ShapeStyle.Background;
+				timebandScaleVisual.Add(scaleMarkingSegment);
+			}
+			return timebandScaleVisual;
+		}
+
+		private TimebandScaleSegmentVisual CreateTimebandScaleSegmentVisual(KeyValuePair<DateTimeRange, bool> interval, string stringFormat, int segmentIndex, Color separator)
+		{
+			var timebandScaleSegmentVisual = new TimebandScaleSegmentVisual
+			{
+				Background = new SolidColorBrush(Color.Transparent),
+				Text = CreateIntervalTextVisual(interval, stringFormat, segmentIndex),
+				Range = interval.Key,
+				IsActive = interval.Value,
+				Separator =  CreateSeparatorLine(separator),
+				MinorTickMarkAbove = CreateMinorTickLineVisual(VisualTimebandElementPart.TickMarkAbove, segmentIndex, separator),
+				MinorTickMarkBelow = CreateMinorTickLineVisual(VisualTimebandElementPart.TickMarkBelow, segmentIndex, separator),
+			};
+			return timebandScaleSegmentVisual;
+		}
+
+		private TextVisual CreateIntervalTextVisual(KeyValuePair<DateTimeRange, bool> interval, string stringFormat, int segmentIndex)
+		{
+			var textVisual = new TextVisual(false)
+			{
+				AutoSizeText = TextAutoSize.Multiline,
+                Text = interval.Value ? stringFormat : string.Empty,
+				ExternalMeasureFunction = layoutHints.ExternalMeasureFunction,
+				Background = new SolidColorBrush(Color.Transparent),
+				VerticalContentAlignment = VerticalAlignment.Center,
+				Name = VisualsIdGenerator.GenerateUniqueId(Guid.Empty, VisualTimelineElementType.Timeband, VisualTimebandElementPart.SegmentText) + segmentIndex
+			};
+		    return textVisual;
+		}
+
+		private LineVisual CreateMinorTickLineVisual(VisualTimebandElementPart partOfSegmentVisual, int segmentIndex, Color separator)
+		{
+			var lineVisual = new LineVisual
+			{
+				Thickness = 1,
+				ForegroundColor = separator,
+				Visibility = Visibility.Hidden,
+				Name = VisualsIdGenerator.GenerateUniqueId (Guid.Empty, VisualTimelineElementType.Timeband, partOfSegmentVisual) + segmentIndex
+			};
+			return lineVisual;
+		}
+
+		private LineVisual CreateSeparatorLine(Color separator)
+		{
+			var lineVisual = new LineVisual
+			{
+				Thickness = 1,
+				ForegroundColor = separator,
+				Visibility = Visibility.Hidden
+			};
+
+			return lineVisual;
+		}
+	}
+}
