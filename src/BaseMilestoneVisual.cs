@@ -179,7 +179,7 @@ namespace LORBEREL.Core.Visuals
         {
             // Details top sits at this visual's Y; the marker is centred horizontally and placed
             // at the bottom of finalSize.
-            Details.Position = new Point(Details.DesiredSize.P(DesiredSize.Width), Position.Y);
+            Details.Position = new Point(Details.DesiredSize.GetLeftOffset(DesiredSize.Width), Position.Y);
             Marker.Position =
                 new Point((finalSize.Width - Marker.Size.Width) / 2, Position.Y + finalSize.Height - Marker.DesiredSize.Height);
             return new Size(DesiredSize);
@@ -243,8 +243,8 @@ namespace LORBEREL.Core.Visuals
         }
 
         /// <summary>
-        /// Width and height taken up by details plus marker, used to place flag titles. Pyramids
-        /// and ArrowLeft sit side by side; other shapes only take the wider width, and height stays
+        /// Width and height taken up by details plus marker, used to place flag titles. Flags,
+        /// pyramids and ArrowLeft sit side by side; other shapes only take the wider width, and height stays
         /// at the details height.
         /// </summary>
         public virtual Size GetPayloadBoundingBox()
@@ -253,7 +253,7 @@ namespace LORBEREL.Core.Visuals
             var height = Details.DesiredSize.Height;
 
             if (Marker.ShapeType == ShapeTypes.OutlinePyramid ||
-                Marker.ShapeType == ShapeTypes.SolidPyramid)
+                Marker.ShapeType == ShapeTypes.SolidPyramid || Marker.ShapeType == ShapeTypes.Flag)
             {
                 width += Marker.DesiredSize.Width;
                 height = Math.Max(height, Marker.DesiredSize.Height);

@@ -35,7 +35,7 @@ namespace LORBEREL.Core.Visuals
         /// Hidden connectors are skipped, and only visible segments count, so a vertical line
         /// covered elsewhere does not match.
         /// </summary>
-        public static bool ExistsVisibleVerticalConnectorWithTheSameX(List<ConnectorVisual> verticalConnectors, double x, double maxDistanceToCompressTwoConnectors)
+        public static bool ExistsVisibleVerticalConnectorWithTheSameX(this List<ConnectorVisual> verticalConnectors, double x, double maxDistanceToCompressTwoConnectors)
         {
             foreach (var connector in verticalConnectors)
             {
@@ -91,7 +91,7 @@ namespace LORBEREL.Core.Visuals
         /// Null when no connector lies on x, because the null-conditional stops before the colour
         /// conversion.
         /// </summary>
-        public static SolidColorBrush GetIntersectionConnectorColor(List<ConnectorVisual> verticalConnectors, double x, double maxDistanceToCompressTwoConnectors)
+        public static SolidColorBrush GetIntersectionConnectorColor(this List<ConnectorVisual> verticalConnectors, double x, double maxDistanceToCompressTwoConnectors)
         {
             ConnectorVisual firstVisualConnectorOnX = GetFirstVisualConnectorOnX(verticalConnectors, x, maxDistanceToCompressTwoConnectors);
             return firstVisualConnectorOnX?.Background.AsLocalColor();
@@ -105,6 +105,14 @@ namespace LORBEREL.Core.Visuals
         {
             return Math.Max(segment1.Point1.Y, segment1.Point2.Y) == Math.Max(segment2.Point1.Y, segment2.Point2.Y)
                 && thickness1 > thickness2;
+        }
+
+        /// <summary>
+        /// Every connector whose position lies within the margin of x, the one at x included.
+        /// </summary>
+        internal static List<ConnectorVisual> GetConnectorsAtSimilarXPosition(List<ConnectorVisual> connectorVisuals, double x, double margin)
+        {
+            return connectorVisuals.Where(p => Math.Abs(p.Position.X - x) < margin).ToList();
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using System.Windows;
 using log4net;
 using LORBEREL.Common;
 using LORBEREL.Common.Dom;
-using LORBEREL.Common.Geometry;
 
 namespace LORBEREL.Core.Visuals
 {

@@ -64,7 +64,7 @@ namespace LORBEREL.Core.Visuals
             double max = Math.Max(TitleTextElement.DesiredSize.Width, DateTextElement.DesiredSize.Width);
 			double spacing = Spacing;
 			// Spacing only goes between two shown texts; if either is collapsed it is dropped.
-			if (TitleTextElement.Visibility == Visibility.collapsed || DateTextElement.Visibility == Visibility.collapsed)
+			if (TitleTextElement.Visibility == Visibility.Collapsed || DateTextElement.Visibility == Visibility.Collapsed)
 			{
 				spacing = 0;
 			}
@@ -88,22 +88,22 @@ namespace LORBEREL.Core.Visuals
 				// Integer halving shifts centred texts toward the larger padding, e.g. left 10 and
 				// right 4 gives 3.
 				int delta = (Padding.Left - Padding.Right) / 2;
-				first.Position = new Point(ExtensionMethods.GetOriginX(first.DesiredSize, finalSize.Width) + delta, Position.Y + Padding.Top + first.Margin.Top);
+				first.Position = new Point(first.DesiredSize.GetLeftOffset(finalSize.Width) + delta, Position.Y + Padding.Top + first.Margin.Top);
 				// The second text starts below the first one's origin plus its bottom margin, the
 				// spacing and its own top margin.
-				second.Position = new Point(ExtensionMethods.GetOriginX(second.DesiredSize, finalSize.Width) + delta, first.GetOriginY() + first.Margin.Bottom + Spacing + second.Margin.Top);
+				second.Position = new Point(second.DesiredSize.GetLeftOffset(finalSize.Width) + delta, first.Bottom + first.Margin.Bottom + Spacing + second.Margin.Top);
 			}
 			if (HorizontalContentAlignment == HorizontalAlignment.Left)
 			{
 				first.Position = new Point(Position.X, Position.Y + Padding.Top + first.Margin.Top);
-				second.Position = new Point(Position.X, second.Margin.Top + first.GetOriginY() + first.Margin.Bottom + Spacing);
+				second.Position = new Point(Position.X, second.Margin.Top + first.Bottom + first.Margin.Bottom + Spacing);
 			}
 			if (HorizontalContentAlignment == HorizontalAlignment.Right)
 			{
 				// Right edges line up with the panel's right edge by subtracting each text's own
 				// width.
 				first.Position = new Point(Position.X + finalSize.Width - first.DesiredSize.Width, Position.Y + Padding.Top + first.Margin.Top);
-				second.Position = new Point(Position.X + finalSize.Width - second.DesiredSize.Width, second.Margin.Top + first.GetOriginY() + first.Margin.Bottom + Spacing);
+				second.Position = new Point(Position.X + finalSize.Width - second.DesiredSize.Width, second.Margin.Top + first.Bottom + first.Margin.Bottom + Spacing);
 			}
             // Arranges at the measured size, not the given final size.
             return base.ArrangeOverride(DesiredSize);

@@ -116,7 +116,7 @@ namespace LORBEREL.Core.Visuals
         double yPosition = item.ImpaData.Top;
         item.Visual.Position = new Point(item.ImpaData.Left, yPosition);
       }
-      if (VerticalFlow == VerticalFlow.Down)
+      if (VerticalFlow == VerticalFlow.TopToBottom)
       {
         FlipVertical(height);
       }

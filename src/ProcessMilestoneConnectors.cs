@@ -23,7 +23,7 @@ namespace LORBEREL.Core.Visuals
         {
             if (connector.FullSegments == null || connector.FullSegments.Count == 0)
             {
-                ElementsIntersection.UpdateConnector(connector);
+                ElementsIntersection.FillConnectorVisualFullSegmentsIfNeeded(connector);
             }
             // UpdateConnector may still leave FullSegments null, so this check is repeated after
             // it.
@@ -38,7 +38,7 @@ namespace LORBEREL.Core.Visuals
                     // VisibleSegments is rebuilt inside the loop, so only the pieces of the last
                     // full segment remain when there are several.
                     connector.VisibleSegments = new List<Segment>();
-                    connector.VisibleSegments.AddRangeIfNotNull(ElementsIntersection.CalculateBlankSpaces(fullSegment.Key, fullSegment.Value));
+                    connector.VisibleSegments.AddRangeIfNotNull(ElementsIntersection.CreateSegmentsBySplittingSegment(fullSegment.Key, fullSegment.Value));
                     // Every visible piece gets the same name, built from the owning milestone id
                     // and the connected element.
                     var name = VisualMilestoneConnectorNameGenerator.GenerateSegmentName(milestoneId, connector.ConnectedElement);
@@ -152,7 +152,7 @@ namespace LORBEREL.Core.Visuals
 
                     if (newSegment != null)
                     {
-                        connector.VisibleSegments.AddRangeIfNotNull(ElementsIntersection.CalculateBlankSpaces(segment, new List<Segment>{newSegment}));
+                        connector.VisibleSegments.AddRangeIfNotNull(ElementsIntersection.CreateSegmentsBySplittingSegment(segment, new List<Segment>{newSegment}));
                     }
                     else
                     {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Linq;
 using LORBEREL.Common;
 using LORBEREL.Common.Dom;
@@ -359,7 +358,7 @@ namespace LORBEREL.Core.Visuals
 
                 // The pieces come from the full segment with all the covered parts collected
                 // above; this must run after the three collection steps.
-                connector.VisibleSegments.AddRangeIfNotNull(ElementsIntersection.SplitSegmentIfIntersectsSeveralRectangles(connectorFullSegment.Key, connectorFullSegment.Value));
+                connector.VisibleSegments.AddRangeIfNotNull(ElementsIntersection.CreateSegmentsBySplittingSegment(connectorFullSegment.Key, connectorFullSegment.Value));
             }
 
             connector.SetSegmentsAsVisualChildren();

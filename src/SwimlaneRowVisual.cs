@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LORBEREL.Common;
 using LORBEREL.Core.Impa;
-using LORBEREL.Core.Repository.Entities;
 
 namespace LORBEREL.Core.Visuals
 {

@@ -1,7 +1,6 @@
 using System.Linq;
 using LORBEREL.Common;
 using LORBEREL.Common.Dom;
-using LORBEREL.Core.Impa.Measure;
 using LORBEREL.Core.Impa.ScaleTransformation;
 
 namespace LORBEREL.Core.Visuals

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using LORBEREL.Common;
-using LORBEREL.Core.Extensions;
-using LORBEREL.Core.Impa.Measure;
 
 namespace LORBEREL.Core.Visuals
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LORBEREL.Common;
-using LORBEREL.Common.Constants;
 using LORBEREL.Common.Dom;
 using LORBEREL.Common.Dom.Styles;
 using LORBEREL.Common.Formatters.TaskDuration;
@@ -744,7 +743,7 @@ namespace LORBEREL.Core.Visuals
 
 					SetCustomWidth(visualData.Style.DateStyle, startDateVisual);
 
-					String taskEndDate = taskDatesFormatter.FormatTaskEndDate(visualData.StartDate, visualData.EndDate, visualData.DateFormat, builderParameters.DateFormatter);
+					String taskEndDate = taskDatesFormatter.FormatTaskEndDate(visualData.StartDate, visualData.EndDate, visualData.Style.DateFormat, builderParameters.DateFormatter);
 					TextVisual endDateVisual = BuildTextVisual(taskEndDate, visualData.Style);
 					endDateVisual.Name = VisualsIdGenerator.GenerateUniqueId(visualData.Id, VisualTimelineElementType.Task, VisualTaskElementPart.EndDate);
 					taskVisual.m_EndDateText = endDateVisual;

@@ -78,7 +78,7 @@ namespace LORBEREL.Core.Visuals
                 Marker.Measure(availableSize);
             }
 
-            if (TextSlotManager[TaskElementPositions.Left].PositionRule.HasElement(TaskElementType.PercentageComplete))
+            if (TextSlotManager[TaskElementPositions.Center].PositionRule.HasElement(TaskElementType.PercentageCompleted))
             {
                 double percentageShapeWidth = CalculatePercentageShapeWidth(Marker.DesiredSize.Width, true);
 

@@ -108,7 +108,7 @@ public class TextVisual : DataBoundVisual<TextStyle>
     {
         // A hidden text takes no space, so the band's end caps and today label collapse to zero
         // width when hidden.
-        if(this.Visibility == Visibility.HIDDEN) {
+        if(this.Visibility == Visibility.Hidden) {
             return new Size(0, 0);
         }
 

@@ -178,7 +178,7 @@ public class TimebandVisual : ShapeVisual
     {
         // Margins count toward the width of a visible cap, so a 50 wide cap with 5+5 margin takes
         // 60.
-        return textVisual.Visibility != Visibility.HIDDEN ? textVisual.DesiredSize.Width + textVisual.Margin.Left + textVisual.Margin.Right : 0;
+        return textVisual.Visibility != Visibility.Hidden ? textVisual.DesiredSize.Width + textVisual.Margin.Left + textVisual.Margin.Right : 0;
     }
 
     protected override Size MeasureOverride(Size availableSize)
@@ -337,8 +337,8 @@ public class TimebandVisual : ShapeVisual
         if(positionBelow == true) {
             this.TodayMarkerAboveTimeband = false;
             TodayMarkerElement.Transform = LayoutTransformTypes.RIGHT90;
-            this.TodayMarkerElement.Visibility = Visibility.VISIBLE;
-            this.TodayTextElement.Visibility = Visibility.VISIBLE;
+            this.TodayMarkerElement.Visibility = Visibility.Visible;
+            this.TodayTextElement.Visibility = Visibility.Visible;
 
             if(ElapsedTime != null) {
                 // This cast throws if ElapsedTime is a ShapeVisual that is not an
@@ -353,8 +353,8 @@ public class TimebandVisual : ShapeVisual
 
             this.TodayMarkerAboveTimeband = true;
             todayMarkerElement.Transform = LayoutTransformTypes.NONE;
-            this.TodayTextElement.Visibility = Visibility.VISIBLE;
-            this.TodayMarkerElement.Visibility = Visibility.VISIBLE;
+            this.TodayTextElement.Visibility = Visibility.Visible;
+            this.TodayMarkerElement.Visibility = Visibility.Visible;
             // The label is stacked straight above the marker, which sits straight above the
             // container.
             this.TodayMarkerElement.Position = new Point(TodayMarkerElement.Position.X, ScaleContainer.Position.Y - TodayMarkerElement.Size.Height);
@@ -374,8 +374,8 @@ public class TimebandVisual : ShapeVisual
 
     private void SetTodayMarkerVisibilityHidden()
     {
-        this.TodayTextElement.Visibility = Visibility.HIDDEN;
-        this.TodayMarkerElement.Visibility = Visibility.HIDDEN;
+        this.TodayTextElement.Visibility = Visibility.Hidden;
+        this.TodayMarkerElement.Visibility = Visibility.Hidden;
     }
 
     #endregion
@@ -397,7 +397,7 @@ public class TimebandVisual : ShapeVisual
             : 0;
 
         var elapsedTime = ElapsedTime as ElapsedTimeVisual;
-        if(elapsedTime != null && elapsedTime.Visibility != Visibility.HIDDEN) {
+        if(elapsedTime != null && elapsedTime.Visibility != Visibility.Hidden) {
             if(elapsedTime.FillParentHeight) {
                 // case 1 => with full height
                 var width = elapsedWidth + ScaleContainer.Padding.Left;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LORBEREL.Common;
 using LORBEREL.Common.Dom;
-using LORBEREL.Core.Extensions;
 using LORBEREL.Core.Impa.ScaleTransformation;
 using LORBEREL.Core.Visuals.Connectors;
 using Size = LORBEREL.Common.Size;
@@ -148,7 +147,7 @@ namespace LORBEREL.Core.Visuals
 
             // the task and milestone panels should have their horizontal start starting at the position of the scale
             // start (used to be that way, and only for the multi project best fit we need it like that)
-            var offSetContainerLeft = Timeband.MeasureEndCaps(Timeband.LeftEndCaps) + Timeband.ScaleContainer.Margin.Left + Timeband.ScaleContainer.Padding.Left;
+            var offSetContainerLeft = Timeband.CalculateTextVisualWidth(Timeband.LeftEndCaps) + Timeband.ScaleContainer.Margin.Left + Timeband.ScaleContainer.Padding.Left;
             EarlyAdjustSwimlanesHeaderWidth(offSetContainerLeft);
             var desiredSize = Timeband.ScaleContainer.DesiredSize;
             var scaleContainerSizeMinusPadding = new Size(desiredSize.Width - Timeband.ScaleContainer.Padding.Left - Timeband.ScaleContainer.Padding.Right, availableSize.Height);
@@ -253,7 +252,7 @@ namespace LORBEREL.Core.Visuals
                 // the top milestones or an above-scale today marker. For example, a margin of 4, a
                 // milestone bottom margin of 2, a panel height of 30 and a top margin of 3 give
                 // 39.
-                var height = Timeband.ScaleContainer.Margin.Top;
+                double height = Timeband.ScaleContainer.Margin.Top;
 
                 // adjust to the first milestone element
                 if (TopMilestonePanel.Size.Height > 0)
@@ -981,14 +980,14 @@ namespace LORBEREL.Core.Visuals
             foreach (var milestonesClusterVisual in TopMilestonePanel.MilestoneClusters)
             {
                 // The boolean tells the handler whether the cluster is below the scale.
-                var connectors = ProcessMilestoneConnectors.Handle(milestonesClusterVisual, false, topExistingConnectors, maxDistanceToCompressTwoConnectors);
+                var connectors = ProcessMilestoneConnectors.ProcessConnectors(milestonesClusterVisual, false, topExistingConnectors, maxDistanceToCompressTwoConnectors);
                 TopConnectorsPanel.AddConnectors(connectors);
             }
 
             //handle milestone clusters in bottom panel
             foreach (var milestonesClusterVisual in BottomMilestonePanel.MilestoneClusters)
             {
-                var connectors = ProcessMilestoneConnectors.Handle(milestonesClusterVisual, true, bottomExistingConnectors, maxDistanceToCompressTwoConnectors);
+                var connectors = ProcessMilestoneConnectors.ProcessConnectors(milestonesClusterVisual, true, bottomExistingConnectors, maxDistanceToCompressTwoConnectors);
                 BottomConnectorsPanel.AddConnectors(connectors);
             }
         }
@@ -1002,10 +1001,10 @@ namespace LORBEREL.Core.Visuals
         private void ArrangeTaskConnectorsAboveTimeline()
         {
             var processTaskConnectors = new ProcessTaskConnectors();
-            var milestoneConnectors = processTaskConnectors.GetTaskMilestoneConnectors(TopTaskPanel.Items, TopMilestonePanel.Items, TopMilestonePanel.MilestoneClusters,
+            var milestoneConnectors = processTaskConnectors.ProcessHorizontalConnectors(TopTaskPanel.Items, TopMilestonePanel.Items, TopMilestonePanel.MilestoneClusters,
                 new ConnectorOperationsTopPanel(), _connectorLayoutParameters);
             // Top-side connectors end at the timeband's top edge.
-            var timebandConnectors = processTaskConnectors.GetTaskTimebandConnectors(TopTaskPanel.Items, TopMilestonePanel.Items, TopMilestonePanel.MilestoneClusters,
+            var timebandConnectors = processTaskConnectors.ProcessVerticalConnectors(TopTaskPanel.Items, TopMilestonePanel.Items, TopMilestonePanel.MilestoneClusters,
                 Timeband.Position.Y, new ConnectorOperationsTopPanel(), _connectorLayoutParameters);
 
             // Clipping around the today marker is applied only on the side where the marker is
@@ -1023,10 +1022,10 @@ namespace LORBEREL.Core.Visuals
         private void ArrangeTaskConnectorsBelowTimeline()
         {
             var processTaskConnectors = new ProcessTaskConnectors();
-            var milestoneConnectors = processTaskConnectors.GetTaskMilestoneConnectors(BottomTaskPanel.Items, BottomMilestonePanel.Items, BottomMilestonePanel.MilestoneClusters,
+            var milestoneConnectors = processTaskConnectors.ProcessHorizontalConnectors(BottomTaskPanel.Items, BottomMilestonePanel.Items, BottomMilestonePanel.MilestoneClusters,
                 new ConnectorOperationsBottomPanel(), _connectorLayoutParameters);
             // Bottom-side connectors end at the scale's bottom edge.
-            var timebandConnectors = processTaskConnectors.GetTaskTimebandConnectors(BottomTaskPanel.Items, BottomMilestonePanel.Items, BottomMilestonePanel.MilestoneClusters,
+            var timebandConnectors = processTaskConnectors.ProcessVerticalConnectors(BottomTaskPanel.Items, BottomMilestonePanel.Items, BottomMilestonePanel.MilestoneClusters,
                 Timeband.Position.Y + Timeband.ScaleContainer.Size.Height, new ConnectorOperationsBottomPanel(), _connectorLayoutParameters);
 
             if (!Timeband.TodayMarkerAboveTimeband)

@@ -54,13 +54,13 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
 
         public ITaskElementPositioningController CreatePreSwTaskElementPositioningController(TaskStyle taskStyle)
         {
-            this._controller = new FPController(taskStyle);
+            this._controller = new LORBEREL.Schemas.Default6.AutomaticLayout.FarTaskPositionController(taskStyle);
             return this._controller;
         }
 
         public ITaskElementPositioningController CreateTaskElementWiderThanCenterPositioningController(TaskStyle taskStyle)
         {
-            this._controller = new GPController(taskStyle);
+            this._controller = new LORBEREL.Schemas.Default6.AutomaticLayout.FarEdgeTaskPositionController(taskStyle);
             return this._controller;
         }
 

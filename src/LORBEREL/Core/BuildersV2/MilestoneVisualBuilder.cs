@@ -124,15 +124,19 @@ namespace LORBEREL.Core.BuildersV2
 				BorderStyle = visualData.Style.ShapeStyle.BorderStyle,
 				Visibility = GetShapeVisibility(visualData.Style.Shape)
 			};
-			// Callouts open toward one side, so the marker aligns to that side; the vertical line
-			// aligns left; every other shape centres.
+			// Flags and callouts open toward one side, so the marker aligns to that side; the
+			// vertical line aligns left; every other shape centres.
 			switch (visualData.Style.Shape)
 			{
+				case MilestoneShapes.Connector:
+				case MilestoneShapes.SolidArrow:
+				case MilestoneShapes.OutlineArrow:
 				case MilestoneShapes.ClosedLeftHalfRoundedRecCallout:
 				case MilestoneShapes.ClosedLeftRoundedRecCallout:
 				case MilestoneShapes.LineVertical:
 					markerHorizontalAlignment = HorizontalAlignment.Left;
 					break;
+				case MilestoneShapes.ArrowLeft:
 				case MilestoneShapes.ClosedRightHalfRoundedRecCallout:
 					markerHorizontalAlignment = HorizontalAlignment.Right;
 					break;

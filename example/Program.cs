@@ -1,0 +1,9 @@
+namespace LORBEREL.Example
+{
+    public static class Program
+    {
+        public static void Main()
+        {
+        }
+    }
+}

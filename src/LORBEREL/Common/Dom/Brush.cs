@@ -1,0 +1,6 @@
+namespace LORBEREL.Common.Dom
+{
+    public abstract class Brush
+    {
+    }
+}

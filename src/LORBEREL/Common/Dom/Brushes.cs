@@ -1,0 +1,7 @@
+namespace LORBEREL.Common.Dom
+{
+    public static class Brushes
+    {
+        public static SolidColorBrush Black => new SolidColorBrush(new Color(0, 0, 0));
+    }
+}

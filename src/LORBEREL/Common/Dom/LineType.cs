@@ -1,0 +1,9 @@
+namespace LORBEREL.Common.Dom
+{
+    public enum LineType
+    {
+        Solid,
+        Dashed,
+        Normal
+    }
+}

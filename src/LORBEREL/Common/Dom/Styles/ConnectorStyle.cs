@@ -1,0 +1,7 @@
+namespace LORBEREL.Common.Dom.Styles
+{
+    public class ConnectorStyle : LineStyle
+    {
+        public LineType LineType { get; set; } = LineType.Solid;
+    }
+}

@@ -1,0 +1,9 @@
+namespace LORBEREL.Common.Dom.Styles
+{
+    public enum DurationFormat
+    {
+        Days,
+        Weeks,
+        Months
+    }
+}

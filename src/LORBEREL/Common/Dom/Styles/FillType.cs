@@ -1,0 +1,7 @@
+namespace LORBEREL.Common.Dom.Styles
+{
+    public enum FillType
+    {
+        Solid
+    }
+}

@@ -1,0 +1,7 @@
+namespace LORBEREL.Common.Dom.Styles
+{
+    public class TimelineStyle
+    {
+        public TimebandStyle TimebandStyle { get; set; } = new TimebandStyle();
+    }
+}

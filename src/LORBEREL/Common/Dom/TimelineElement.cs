@@ -1,0 +1,9 @@
+using System;
+
+namespace LORBEREL.Common.Dom
+{
+    public class TimelineElement
+    {
+        public Guid Id { get; set; } = Guid.NewGuid();
+    }
+}

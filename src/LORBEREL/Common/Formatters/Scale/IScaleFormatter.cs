@@ -1,0 +1,7 @@
+namespace LORBEREL.Common.Formatters.Scale
+{
+    public interface IScaleFormatter
+    {
+        string GetStringFormat(DateTimeRange interval);
+    }
+}

@@ -1,0 +1,9 @@
+namespace LORBEREL.Common
+{
+    public enum HorizontalAlignment
+    {
+        Left,
+        Center,
+        Right
+    }
+}

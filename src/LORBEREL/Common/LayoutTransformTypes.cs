@@ -1,0 +1,9 @@
+namespace LORBEREL.Common
+{
+    public enum LayoutTransformTypes
+    {
+        NONE,
+        RIGHT90,
+        FLIPVERTICAL
+    }
+}

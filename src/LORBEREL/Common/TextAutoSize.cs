@@ -1,0 +1,11 @@
+namespace LORBEREL.Common
+{
+    public enum TextAutoSize
+    {
+        None,
+        Grow,
+        Shrink,
+        LargeFont,
+        Multiline
+    }
+}

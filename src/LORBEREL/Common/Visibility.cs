@@ -1,0 +1,10 @@
+namespace LORBEREL.Common
+{
+    public enum Visibility
+    {
+        Visible,
+        Hidden,
+        Collapsed,
+        ChildVisibility
+    }
+}

@@ -1,0 +1,7 @@
+namespace LORBEREL.Common
+{
+    public enum VisualGridlineElementPart
+    {
+        Gridline
+    }
+}

@@ -1,0 +1,10 @@
+namespace LORBEREL.Common
+{
+    public enum VisualMilestoneElementPart
+    {
+        Details,
+        Date,
+        Shape,
+        Connector
+    }
+}

@@ -1,0 +1,8 @@
+namespace LORBEREL.Common
+{
+    public enum VisualOrigin
+    {
+        None,
+        Stack
+    }
+}

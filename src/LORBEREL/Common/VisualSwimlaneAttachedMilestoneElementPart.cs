@@ -1,0 +1,10 @@
+namespace LORBEREL.Common
+{
+    public enum VisualSwimlaneAttachedMilestoneElementPart
+    {
+        Marker,
+        Title,
+        Date,
+        Connector
+    }
+}

@@ -1,0 +1,14 @@
+namespace LORBEREL.Common
+{
+    public enum VisualSwimlaneTaskElementPart
+    {
+        Marker,
+        Title,
+        StartDate,
+        EndDate,
+        JoinedDate,
+        Duration,
+        PercentCompleteText,
+        PercentCompleteShape
+    }
+}

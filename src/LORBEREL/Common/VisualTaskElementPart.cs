@@ -1,0 +1,18 @@
+namespace LORBEREL.Common
+{
+    public enum VisualTaskElementPart
+    {
+        Title,
+        StartDate,
+        EndDate,
+        Marker,
+        Shape,
+        Duration,
+        PctText,
+        PctShape,
+        HorizontalTaskVisualStartConnectorWithTaskText,
+        LeftLineVerticalConnector,
+        RightLineVerticalConnector,
+        VerticalTaskVisualStartConnectorForMiniTaskWithoutTaskText
+    }
+}

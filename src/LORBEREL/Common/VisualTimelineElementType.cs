@@ -1,0 +1,14 @@
+namespace LORBEREL.Common
+{
+    public enum VisualTimelineElementType
+    {
+        Task,
+        Milestone,
+        Connector,
+        SwimlaneTask,
+        SwimlaneAttachedMilestone,
+        SwimlaneMilestoneLine,
+        GridlinesPanel,
+        Timeband
+    }
+}

@@ -1,0 +1,9 @@
+namespace LORBEREL.Core.Impa
+{
+    /// <summary>
+    /// Options handed through to ImpaImpl.PlaceMilestones; the placement needs none yet.
+    /// </summary>
+    public class ImpaOptions
+    {
+    }
+}

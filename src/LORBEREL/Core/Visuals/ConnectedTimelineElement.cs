@@ -1,0 +1,8 @@
+namespace LORBEREL.Core.Visuals
+{
+    public enum ConnectedTimelineElement
+    {
+        Milestone,
+        SwimlaneMilestoneOnTask
+    }
+}

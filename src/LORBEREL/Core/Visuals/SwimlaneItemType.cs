@@ -1,0 +1,8 @@
+namespace LORBEREL.Core.Visuals
+{
+    public enum SwimlaneItemType
+    {
+        Task,
+        Milestone
+    }
+}

@@ -1,0 +1,16 @@
+namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
+{
+    using LORBEREL.Common;
+
+    /// <summary>
+    /// The position on the bar. It also takes the percent complete, whose text lines up with the
+    /// percent shape here (TaskVisual.PerformPostArrange).
+    /// </summary>
+    public class CenterTaskElementPositionRule : TaskElementPositionRule
+    {
+        public override bool IsElementAlowed(TaskElementType type)
+        {
+            return type == TaskElementType.PercentageCompleted || base.IsElementAlowed(type);
+        }
+    }
+}
