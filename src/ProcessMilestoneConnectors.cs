@@ -25,7 +25,7 @@ namespace LORBEREL.Core.Visuals
             {
                 ElementsIntersection.FillConnectorVisualFullSegmentsIfNeeded(connector);
             }
-            // UpdateConnector may still leave FullSegments null, so this check is repeated after
+            // FillConnectorVisualFullSegmentsIfNeeded may still leave FullSegments null, so this check is repeated after
             // it.
             if (connector.FullSegments != null)
             {
@@ -159,6 +159,8 @@ namespace LORBEREL.Core.Visuals
                         connector.VisibleSegments.Add(segment);
                     }
                 }
+
+                connector.SetSegmentsAsVisualChildren();
             }
         }
 
@@ -198,6 +200,7 @@ namespace LORBEREL.Core.Visuals
                 newVisuals.Add(newVisual);
             }
 
+            newVisuals.ForEach(v => v.SetSegmentsAsVisualChildren());
             return newVisuals;
         }
 

@@ -43,6 +43,7 @@ namespace LORBEREL.Core.BuildersV2
 				HorizontalContentAlignment = markerHorizontalAlignment,
 				Spacing = visualData.Style.Spacing,
 				Padding = GetDetailsPadding(visualData),
+				DataContext = visualData
 			};
 		}
 

@@ -4,9 +4,9 @@ namespace LORBEREL.Common.Dom.Styles
     {
         public TaskElementPositions TitlePosition { get; set; } = TaskElementPositions.Center;
 
-        public TaskElementPositions StartDatePosition { get; set; } = TaskElementPositions.Left;
+        public TaskElementPositions StartDatePosition { get; set; } = TaskElementPositions.Below;
 
-        public TaskElementPositions EndDatePosition { get; set; } = TaskElementPositions.Right;
+        public TaskElementPositions EndDatePosition { get; set; } = TaskElementPositions.Below;
 
         public TaskElementPositions DurationPosition { get; set; } = TaskElementPositions.Hidden;
 
