@@ -66,6 +66,7 @@ namespace LORBEREL.Example
             BuildA.GroupName = BuildB.GroupName = "Build";
             Design.PercentageComplete = 100;
             BuildA.PercentageComplete = 40;
+            Design.Style.PercentageCompletedPosition = BuildA.Style.PercentageCompletedPosition = TaskElementPositions.Center;
             Rollout.Style.IsBelowTimeband = true;
             Kickoff.Style.Shape = MilestoneShapes.Connector;
             Kickoff.HasPole = Kickoff.IsRightFlag = true;
