@@ -1,16 +1,10 @@
 namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
 {
-    using LORBEREL.Common;
-
     /// <summary>
-    /// The position above the bar. It also takes the percent complete, whose text lines up with the
-    /// percent shape here (TaskVisual.PerformPostArrange).
+    /// The position above the bar. Like the centre it also takes the percent complete, whose text
+    /// lines up with the percent shape here too (TaskVisual.PerformPostArrange).
     /// </summary>
-    public class AboveTaskElementPositionRule : TaskElementPositionRule
+    public class AboveTaskElementPositionRule : CenterTaskElementPositionRule
     {
-        public override bool IsElementAlowed(TaskElementType type)
-        {
-            return type == TaskElementType.PercentageCompleted || base.IsElementAlowed(type);
-        }
     }
 }
