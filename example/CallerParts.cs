@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using LORBEREL.Common;
 using LORBEREL.Common.Formatters.Scale;
 using LORBEREL.Core;
@@ -93,18 +94,13 @@ namespace LORBEREL.Example
         }
 
         /// <summary>
-        /// Gives every text under the root that has no measure function the plain one.
+        /// Gives every text of the timeline that has no measure function the plain one.
         /// </summary>
-        public static void ApplyMeasure(Visual root)
+        public static void ApplyMeasure(TimelineVisual timeline)
         {
-            if (root is TextVisual text && text.ExternalMeasureFunction == null)
+            foreach (var text in new GeometryQuery(timeline).GetFlattenTimelineVisuals().OfType<TextVisual>().Where(t => t.ExternalMeasureFunction == null))
             {
                 text.ExternalMeasureFunction = MeasureText;
-            }
-
-            foreach (var child in root.VisualChildren)
-            {
-                ApplyMeasure(child);
             }
         }
     }

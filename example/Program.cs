@@ -124,6 +124,23 @@ namespace LORBEREL.Example
             gridlineBuilder.CreateVisual(gridlineDates, new GridlinePanelStyle(), VisualGridlineElementPart.Gridline).ForEach(timeline.TopGridlinesPanel.AddItem);
             gridlineBuilder.CreateVisual(gridlineDates, new GridlinePanelStyle(), VisualGridlineElementPart.Gridline).ForEach(timeline.BottomGridlinesPanel.AddItem);
 
+            // The timeline places every panel that is not collapsed, so the caller collapses the panels it left empty.
+            var panelItemCounts = new List<(Visual Panel, int Count)>
+            {
+                (timeline.TopMilestonePanel, timeline.TopMilestonePanel.Count + timeline.TopMilestonePanel.MilestoneClusters.Count),
+                (timeline.BottomMilestonePanel, timeline.BottomMilestonePanel.Count + timeline.BottomMilestonePanel.MilestoneClusters.Count),
+                (timeline.TopTaskPanel, timeline.TopTaskPanel.Count),
+                (timeline.BottomTaskPanel, timeline.BottomTaskPanel.Count),
+                (timeline.TopSwimlanesPanel, timeline.TopSwimlanesPanel.Count),
+                (timeline.BottomSwimlanesPanel, timeline.BottomSwimlanesPanel.Count),
+                (timeline.TopGridlinesPanel, timeline.TopGridlinesPanel.Count),
+                (timeline.BottomGridlinesPanel, timeline.BottomGridlinesPanel.Count)
+            };
+            foreach (var (panel, _) in panelItemCounts.Where(p => p.Count == 0))
+            {
+                panel.Visibility = Visibility.Collapsed;
+            }
+
             CallerParts.ApplyMeasure(timeline);
             timeline.Measure(Program.Canvas);
             timeline.Arrange(Program.Canvas);
@@ -168,11 +185,11 @@ namespace LORBEREL.Example
         {
         }
 
-        protected internal override void RenderTextVisual(TextVisual visual) => Print(visual, $"text '{visual.Text}'");
+        protected override void RenderTextVisual(TextVisual visual) => Print(visual, $"text '{visual.Text}'");
 
-        protected internal override void RenderShapeVisual(ShapeVisual visual) => Print(visual, $"shape {visual.ShapeType}");
+        protected override void RenderShapeVisual(ShapeVisual visual) => Print(visual, $"shape {visual.ShapeType}");
 
-        protected internal override void RenderLineVisual(LineVisual visual)
+        protected override void RenderLineVisual(LineVisual visual)
         {
             if (visual.Visibility == Visibility.Visible)
             {
@@ -180,7 +197,7 @@ namespace LORBEREL.Example
             }
         }
 
-        protected internal override void RenderConnectorVisual(ConnectorVisual visual)
+        protected override void RenderConnectorVisual(ConnectorVisual visual)
         {
             foreach (var segment in visual.VisibleSegments)
             {

@@ -90,7 +90,7 @@ namespace LORBEREL.Core.Tests
             var cluster = CreateCluster(new DateTime(2024, 9, 1), new DateTime(2024, 9, 21));
             panel.AddCluster(cluster);
 
-            CallerParts.ApplyMeasure(panel);
+            TextMeasure.ApplyTo(panel);
             panel.Measure(new Size(Width, 400));
             panel.Arrange(new Size(Width, panel.DesiredSize.Height));
 

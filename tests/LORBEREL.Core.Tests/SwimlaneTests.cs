@@ -44,7 +44,7 @@ namespace LORBEREL.Core.Tests
             var swimlaneVisual = new SwimlaneVisual.Builder(swimlane, parameters).CreateVisual();
             swimlaneVisual.HeaderText.MinWidth = swimlaneVisual.HeaderText.MaxWidth = HeaderWidth;
             panel.AddItem(swimlaneVisual);
-            CallerParts.ApplyMeasure(panel);
+            TextMeasure.ApplyTo(panel);
             panel.Measure(new Size(HeaderWidth + ScaleWidth, 540));
             panel.Arrange(panel.DesiredSize);
             return swimlaneVisual;

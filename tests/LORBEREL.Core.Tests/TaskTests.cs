@@ -43,7 +43,7 @@ namespace LORBEREL.Core.Tests
                 panel.AddItem(visual);
             }
 
-            CallerParts.ApplyMeasure(panel);
+            TextMeasure.ApplyTo(panel);
             panel.Measure(new Size(1000, 1000));
             panel.Arrange(new Size(1000, 1000));
         }
