@@ -44,6 +44,7 @@ namespace LORBEREL.Core.Tests
 
             Assert.IsNotType<MilestoneOnTaskVisual>(bandVisual);
             Assert.Equal("Launch", bandVisual.Details.TitleTextElement.Text);
+            // A style without a date format takes the builder's fallback.
             Assert.Equal("03/15/2024", bandVisual.Details.DateTextElement.Text);
             Assert.Equal(ShapeTypes.Diamond, bandVisual.Marker.ShapeType);
             Assert.Equal(12, bandVisual.Marker.MaxWidth);
@@ -61,8 +62,8 @@ namespace LORBEREL.Core.Tests
         /// <summary>
         /// Nearby milestones in a panel, measured and arranged as TimelineVisual does: labels are
         /// centred on their dates (a flag starts at its date), no label overlaps another
-        /// milestone's label or marker, the cluster is centred between its dates, and BottomToTop
-        /// puts the labels below the markers.
+        /// milestone's label or marker (a flag's label sits beside its marker), the cluster is
+        /// centred between its dates, and BottomToTop puts the labels below the markers.
         /// </summary>
         [Theory]
         [InlineData(VerticalFlow.TopToBottom)]
@@ -82,8 +83,8 @@ namespace LORBEREL.Core.Tests
                 CreateMilestone("Design review", new DateTime(2024, 3, 1)),
                 CreateMilestone("Prototype", new DateTime(2024, 3, 4)),
                 CreateMilestone("Customer sign off", new DateTime(2024, 3, 8)),
-                CreateMilestone("Pilot", new DateTime(2024, 3, 14), MilestoneShapes.Connector),
-                CreateMilestone("Go live", new DateTime(2024, 3, 16))
+                CreateMilestone("Pilot", new DateTime(2024, 5, 1), MilestoneShapes.Connector),
+                CreateMilestone("Go live", new DateTime(2024, 6, 10))
             };
             milestones[3].HasPole = true;
             milestones.ForEach(m => panel.AddItem(builder.CreateVisual(m, parameters)));
@@ -162,7 +163,9 @@ namespace LORBEREL.Core.Tests
         public void ConsolidateOverlappingReservedAreas_MergesOnlyOverlappingMarkers()
         {
             var label = new ImpaItemData { Pbb = new Size(40, 10), MilestoneXPosition = 100 };
-            var items = new List<ImpaItemData> { Reserved(106, 12, 16), label, Reserved(200, 12, 12), Reserved(100, 12, 12) };
+            var leftmost = Reserved(100, 12, 12);
+            leftmost.Bottom = 4;
+            var items = new List<ImpaItemData> { Reserved(106, 12, 16), label, Reserved(200, 12, 12), leftmost };
 
             var result = ImpaHelper.ConsolidateOverlappingReservedAreas(items);
 
@@ -173,6 +176,7 @@ namespace LORBEREL.Core.Tests
             Assert.Equal(18, merged.Pbb.Width);
             Assert.Equal(16, merged.Pbb.Height);
             Assert.Equal(16, merged.Top);
+            Assert.Equal(0, merged.Bottom);
             Assert.Equal(200, result[1].MilestoneXPosition);
             Assert.Same(label, result[2]);
         }
@@ -186,11 +190,7 @@ namespace LORBEREL.Core.Tests
             };
         }
 
-        /// <summary>
-        /// The first case is the format the builder falls back to when the style has none.
-        /// </summary>
         [Theory]
-        [InlineData(null, false, '/', true, false, "03/05/2024")]
         [InlineData("dd/MM/yy", false, '-', true, false, "05-03-24")]
         [InlineData("dd/MM/yy", true, '.', true, false, "2024.03.05")]
         [InlineData("dd/MM/yyyy", false, '/', true, true, "05/03/2024 14:30")]
@@ -199,7 +199,7 @@ namespace LORBEREL.Core.Tests
         {
             var format = new BrabetroDateFormat
             {
-                FormatString = formatString ?? TextsResources.MilestoneDateFormat,
+                FormatString = formatString,
                 UseInternationalDateFormat = international,
                 Separator = separator,
                 DateIsVisible = dateVisible,

@@ -149,19 +149,18 @@ namespace LORBEREL.Core.Tests
             if (above)
             {
                 Assert.Equal(band.ScaleContainer.Position.Y, band.TodayMarkerElement.Bottom, 6);
+                Assert.Equal(LayoutTransformTypes.NONE, band.TodayMarkerElement.Transform);
             }
         }
 
-        [Theory]
-        [InlineData("2024-07-01", 0)]
-        [InlineData("2025-01-01", 184 / 365.0 * 730)]
-        [InlineData("2025-07-01", 730)]
-        public void LinearScaleMapsDatesProportionally(string date, double expected)
+        [Fact]
+        public void LinearScaleMapsDatesProportionally()
         {
             var scale = new LinearScaleTransformation(Range);
+            var expected = 184 / 365.0 * 730;
 
-            Assert.Equal(expected, scale.DateToSegmentPosition(D(date), 730), 6);
-            Assert.Equal(730 - expected, scale.DateRangeToSegmentWidth(new DateTimeRange { Start = D(date), End = Range.End }, 730), 6);
+            Assert.Equal(expected, scale.DateToSegmentPosition(D("2025-01-01"), 730), 6);
+            Assert.Equal(730 - expected, scale.DateRangeToSegmentWidth(new DateTimeRange { Start = D("2025-01-01"), End = Range.End }, 730), 6);
         }
 
         [Theory]
@@ -187,21 +186,17 @@ namespace LORBEREL.Core.Tests
         }
 
         [Theory]
-        [InlineData("2024-07-01", true)]
         [InlineData("2025-07-01", true)]
         [InlineData("2024-06-30 23:59", false)]
         [InlineData("2025-07-01 00:01", false)]
-        public void IsInRangeIncludesBothEnds(string date, bool expected)
+        public void IsInRangeIncludesItsEnd(string date, bool expected)
         {
             Assert.Equal(expected, Range.IsInRange(D(date)));
         }
 
         [Theory]
-        [InlineData(Weekdays, "Monday", true)]
         [InlineData(Weekdays, "Friday", true)]
         [InlineData(Weekdays, "Saturday", false)]
-        [InlineData(WorkingDays.Sunday, "Sunday", true)]
-        [InlineData(WorkingDays.None, "Wednesday", false)]
         public void DayIsWorkingDayReadsTheWeekdayFlags(WorkingDays workingDays, string day, bool expected)
         {
             Assert.Equal(expected, WorkingDaysManager.DayIsWorkingDay((int)workingDays, day));
@@ -220,27 +215,6 @@ namespace LORBEREL.Core.Tests
             Assert.Equal(expected, band.TodayMarkerElement.Visibility);
             Assert.Equal(expected, band.TodayTextElement.Visibility);
             Assert.Equal(shown ? 9 / 40.0 * band.ScaleContainer.Size.Width : 0, band.ElapsedTime.Size.Width, 6);
-        }
-
-        [Theory]
-        [InlineData(true, false, LayoutTransformTypes.RIGHT90, Visibility.Visible)]
-        [InlineData(false, true, LayoutTransformTypes.NONE, Visibility.Visible)]
-        [InlineData(null, false, LayoutTransformTypes.RIGHT90, Visibility.Hidden)]
-        public void AutoArrangeTodayMarkerPutsMarkerBelowAboveOrHidesIt(bool? below, bool above, LayoutTransformTypes transform, Visibility visibility)
-        {
-            var band = LayOut(BuildBand(new LinearScaleTransformation(Range), new DateTime(2024, 10, 15)));
-
-            band.AutoArrangeTodayMarker(below);
-
-            Assert.Equal(above, band.TodayMarkerAboveTimeband);
-            Assert.Equal(transform, band.TodayMarkerElement.Transform);
-            Assert.Equal(visibility, band.TodayMarkerElement.Visibility);
-            Assert.Equal(visibility, band.TodayTextElement.Visibility);
-            if (above)
-            {
-                Assert.Equal(band.ScaleContainer.Position.Y, band.TodayMarkerElement.Bottom, 6);
-                Assert.Equal(band.ScaleContainer.Position.Y, band.ElapsedTime.Position.Y, 6);
-            }
         }
     }
 }

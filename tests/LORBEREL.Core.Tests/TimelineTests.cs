@@ -298,12 +298,15 @@ namespace LORBEREL.Core.Tests
             }
 
             var before = Extent();
+            // Cluster ticks and the pieces clipped around today move with the rest.
+            var pieces = doc.Timeline.TopConnectorsPanel.Concat(doc.Timeline.BottomConnectorsPanel).SelectMany(c => c.VisibleSegments).Select(s => (Piece: s, Y: s.Point1.Y)).ToList();
             new NegotiateTimebandVerticalPosition(doc.Timeline.DataContext, doc.Timeline, new Size(960, canvasHeight)).Apply();
             var after = Extent();
 
             var shift = after.Top - before.Top;
             Assert.Equal(shift, after.Bottom - before.Bottom, 6);
             Assert.Equal(shift, doc.Timeline.Position.Y, 6);
+            Assert.All(pieces, p => Assert.Equal(shift, p.Piece.Point1.Y - p.Y, 6));
             if (fit == "top")
                 Assert.Equal(0, after.Top, 6);
             else if (fit == "bottom")
