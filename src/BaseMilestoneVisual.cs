@@ -110,7 +110,7 @@ namespace LORBEREL.Core.Visuals
                     Left - (Marker.DesiredSize.Width + Marker.Margin.Left + Marker.Margin.Right +
                             _flagUpperMarginSpacingValueMeasureInPixel);
 
-                if (details_width - (Marker.DesiredSize.Width + Marker.Margin.Left + Marker.Margin.Right) <= 0)
+                if (details_width <= 0)
                     details_width = Details.DesiredSize.Width;
 
                 Details.Measure(new Size(details_width, availableSize.Height));

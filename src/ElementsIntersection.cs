@@ -256,8 +256,12 @@ namespace LORBEREL.Core.Visuals
                               });
                 }
                 // The next gap starts after this cover, even when the cover reaches past the
-                // segment's end.
-                startPoint = GetRightBottomPoint(itemSegment.Point1, itemSegment.Point2);
+                // segment's end; a cover inside an earlier one leaves the start where it is.
+                var coverEnd = GetRightBottomPoint(itemSegment.Point1, itemSegment.Point2);
+                if (IsLess(startPoint, coverEnd))
+                {
+                    startPoint = coverEnd;
+                }
             }
             var endSegmentPoint = GetRightBottomPoint(segment);
             if (IsLess(startPoint, endSegmentPoint))
@@ -347,7 +351,7 @@ namespace LORBEREL.Core.Visuals
             double delta = a1 * b2 - a2 * b1;
 
             //If lines are parallel, intersection point will contain infinite values
-            if ((int)delta == 0)
+            if (delta == 0)
             {
                 return null;
             }

@@ -81,6 +81,8 @@ namespace LORBEREL.Core.Visuals
 
 			TextVisual first = ShowDateAboveTitle ? DateTextElement : TitleTextElement;
 			TextVisual second = ShowDateAboveTitle ? TitleTextElement : DateTextElement;
+			// As in measure, spacing only goes between two shown texts.
+			double spacing = first.Visibility == Visibility.Collapsed || second.Visibility == Visibility.Collapsed ? 0 : Spacing;
 			// Only Left, Center and Right place the texts; any other alignment leaves their
 			// positions as they were.
 			if (HorizontalContentAlignment == HorizontalAlignment.Center)
@@ -88,22 +90,22 @@ namespace LORBEREL.Core.Visuals
 				// Integer halving shifts centred texts toward the larger padding, e.g. left 10 and
 				// right 4 gives 3.
 				int delta = (Padding.Left - Padding.Right) / 2;
-				first.Position = new Point(first.DesiredSize.GetLeftOffset(finalSize.Width) + delta, Position.Y + Padding.Top + first.Margin.Top);
+				first.Position = new Point(Position.X + first.DesiredSize.GetLeftOffset(finalSize.Width) + delta, Position.Y + Padding.Top + first.Margin.Top);
 				// The second text starts below the first one's origin plus its bottom margin, the
 				// spacing and its own top margin.
-				second.Position = new Point(second.DesiredSize.GetLeftOffset(finalSize.Width) + delta, first.Bottom + first.Margin.Bottom + Spacing + second.Margin.Top);
+				second.Position = new Point(Position.X + second.DesiredSize.GetLeftOffset(finalSize.Width) + delta, first.Bottom + first.Margin.Bottom + spacing + second.Margin.Top);
 			}
 			if (HorizontalContentAlignment == HorizontalAlignment.Left)
 			{
 				first.Position = new Point(Position.X, Position.Y + Padding.Top + first.Margin.Top);
-				second.Position = new Point(Position.X, second.Margin.Top + first.Bottom + first.Margin.Bottom + Spacing);
+				second.Position = new Point(Position.X, second.Margin.Top + first.Bottom + first.Margin.Bottom + spacing);
 			}
 			if (HorizontalContentAlignment == HorizontalAlignment.Right)
 			{
 				// Right edges line up with the panel's right edge by subtracting each text's own
 				// width.
 				first.Position = new Point(Position.X + finalSize.Width - first.DesiredSize.Width, Position.Y + Padding.Top + first.Margin.Top);
-				second.Position = new Point(Position.X + finalSize.Width - second.DesiredSize.Width, second.Margin.Top + first.Bottom + first.Margin.Bottom + Spacing);
+				second.Position = new Point(Position.X + finalSize.Width - second.DesiredSize.Width, second.Margin.Top + first.Bottom + first.Margin.Bottom + spacing);
 			}
             // Arranges at the measured size, not the given final size.
             return base.ArrangeOverride(DesiredSize);

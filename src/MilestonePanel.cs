@@ -133,8 +133,8 @@ namespace LORBEREL.Core.Visuals
             foreach (var cluster in MilestoneClusters)
             {
                 // Clusters sit on the bottom edge of the panel's own coordinate space before any
-                // flip.
-                var y = this.Position.Y + desiredHeight - cluster.Size.Height;
+                // flip, as the milestones do.
+                var y = desiredHeight - cluster.Size.Height;
                 var x1 = ScaleTransformation.DateToSegmentPosition(cluster.DataContext.First().Date, finalSize.Width);
                 var x2 = ScaleTransformation.DateToSegmentPosition(cluster.DataContext.Last().Date, finalSize.Width);
                 // This is the sum of the first and last dates' positions, not yet their midpoint.

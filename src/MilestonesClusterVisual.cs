@@ -33,7 +33,7 @@ namespace LORBEREL.Core.Visuals
 		/// </summary>
 		protected override Size ArrangeOverride(Size finalSize)
 		{
-			Marker.Arrange(finalSize);
+			Marker.Arrange(Marker.DesiredSize);
 			Details.Arrange(Details.DesiredSize);
 
 			// For example, a 20-wide marker at X 100 puts the details at X 115.

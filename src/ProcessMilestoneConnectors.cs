@@ -29,15 +29,14 @@ namespace LORBEREL.Core.Visuals
             // it.
             if (connector.FullSegments != null)
             {
+                // The pieces of every full segment are collected into one list.
+                connector.VisibleSegments = new List<Segment>();
                 foreach (var fullSegment in connector.FullSegments)
                 {
                     foreach (var each in milestones)
                     {
                         CalculateIntersectionWithDateAndTitle(each, fullSegment);
                     }
-                    // VisibleSegments is rebuilt inside the loop, so only the pieces of the last
-                    // full segment remain when there are several.
-                    connector.VisibleSegments = new List<Segment>();
                     connector.VisibleSegments.AddRangeIfNotNull(ElementsIntersection.CreateSegmentsBySplittingSegment(fullSegment.Key, fullSegment.Value));
                     // Every visible piece gets the same name, built from the owning milestone id
                     // and the connected element.

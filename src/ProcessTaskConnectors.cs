@@ -58,7 +58,7 @@ namespace LORBEREL.Core.Visuals
             };
 
             //if segment isn't long enough then don't paint connector
-            if (Math.Abs(taskTextSlotTaskText.Position.X - taskTextSlotIterations.Position.X) < bottomLaneY)
+            if (Math.Abs(end.X - start.X) < bottomLaneY)
             {
                 // Too short to draw: the connector is returned collapsed but still named, in the
                 // same way as the hairline case.

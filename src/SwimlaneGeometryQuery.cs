@@ -223,11 +223,15 @@ namespace LORBEREL.Core.Visuals
 		}
 
 		/// <summary>
-		/// For an attached milestone the lookup returns a MilestoneVisual, so the cast to
-		/// SwimlaneMilestoneVisual yields null and this throws.
+		/// An attached milestone is read from its MilestoneVisual, others from their
+		/// SwimlaneMilestoneVisual.
 		/// </summary>
 		public double GetFlagMilestoneMarkerTop(IMilestoneAcceptChanges milestone, bool isAttachedMilestone)
 		{
+			if (isAttachedMilestone)
+			{
+				return GetMilestoneVisual<MilestoneVisual>(milestone, isAttachedMilestone).Marker.Position.Y;
+			}
 			var milestoneVisual = GetMilestoneVisual<SwimlaneMilestoneVisual>(milestone, isAttachedMilestone);
 			var position = milestoneVisual.Marker.Position;
 
@@ -236,6 +240,10 @@ namespace LORBEREL.Core.Visuals
 
 		public double GetMilestoneTitleTop(IMilestoneAcceptChanges milestone, bool isAttachedMilestone)
 		{
+			if (isAttachedMilestone)
+			{
+				return GetMilestoneVisual<MilestoneVisual>(milestone, isAttachedMilestone).Details.TitleTextElement.Position.Y;
+			}
 			var milestoneVisual = GetMilestoneVisual<SwimlaneMilestoneVisual>(milestone, isAttachedMilestone);
 			var position = milestoneVisual.Title.Position;
 

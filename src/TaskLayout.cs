@@ -178,9 +178,8 @@ namespace LORBEREL.Core.Visuals
 			var belowX = Marker.Position.X + Below.Margin.Left;
 			var belowY = Marker.Position.Y + Marker.DesiredSize.Height + Marker.Margin.Bottom + Below.Margin.Top;
 
-			// Right is read here without a null check, so a Below label also needs a Right slot
-			// set.
-			if (Below.Margin.Left + Below.DesiredSize.Width > Marker.DesiredSize.Width + Marker.Margin.Right + Right.Margin.Left
+			// Without a Right slot the label stays directly under the marker.
+			if (Right != null && Below.Margin.Left + Below.DesiredSize.Width > Marker.DesiredSize.Width + Marker.Margin.Right + Right.Margin.Left
 				&& Right.DesiredSize.Height > Marker.DesiredSize.Height)
 			{
 				InitializeRight();
@@ -197,8 +196,8 @@ namespace LORBEREL.Core.Visuals
 			var aboveX = Marker.Position.X + Above.Margin.Left;
 			var aboveY = Marker.Position.Y - Marker.Margin.Top - Above.Margin.Bottom - Above.DesiredSize.Height;
 
-			// Same overlap rule as Below, mirrored upward; Right must again be set.
-			if (Above.DesiredSize.Width + Above.Margin.Left > Marker.DesiredSize.Width + Marker.Margin.Right + Right.Margin.Left
+			// Same overlap rule as Below, mirrored upward.
+			if (Right != null && Above.DesiredSize.Width + Above.Margin.Left > Marker.DesiredSize.Width + Marker.Margin.Right + Right.Margin.Left
 				&& Right.DesiredSize.Height > Marker.DesiredSize.Height)
 			{
 				InitializeRight();

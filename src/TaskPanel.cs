@@ -70,7 +70,7 @@ namespace LORBEREL.Core.Visuals
             foreach (var groupName in visualsGroups.Distinct())
             {
                 var groupEntries = Items.Where(item => item.DataContext.GroupName == groupName).ToList();
-                var maxMinHeight = groupEntries.Max(item => item.Marker.MaxHeight);
+                var maxMinHeight = groupEntries.Max(item => item.Marker.MinHeight);
                 groupEntries.ForEach(item => item.Marker.MinHeight = maxMinHeight);
                 groupEntries.ForEach(item => { var ext = item as TaskVisualExtended; if (ext != null) ext.MarkerRectangle = MarkerRectangle; });
                 groupEntries.ForEach(item => item.Measure(availableSize));

@@ -258,9 +258,8 @@ public class TimebandVisual : ShapeVisual
         this.RightEndCaps.Arrange(RightEndCaps.DesiredSize);
 
         this.ScaleContainer.Arrange(containerSize);
-        // Only the right padding is removed from the width, because scales and the elapsed bar are
-        // already positioned past the left padding.
-        var contentSize = new Size(containerSize.Width - ScaleContainer.Padding.Right, containerSize.Height - ScaleContainer.Padding.Top - ScaleContainer.Padding.Bottom);
+        // Scales and the elapsed bar start past the left padding and end before the right one.
+        var contentSize = new Size(containerSize.Width - ScaleContainer.Padding.Left - ScaleContainer.Padding.Right, containerSize.Height - ScaleContainer.Padding.Top - ScaleContainer.Padding.Bottom);
 
         var isValidToDrawElapsedTime = this.IsValidToDrawElapsedTime();
         if(!isValidToDrawElapsedTime) {

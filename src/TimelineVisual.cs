@@ -36,6 +36,7 @@ namespace LORBEREL.Core.Visuals
 
         public TimelineVisual(IConnectorLayoutParameters connectorLayoutParameters)
         {
+            _connectorLayoutParameters = connectorLayoutParameters;
             TopMilestonePanel = new MilestonePanel(connectorLayoutParameters)
                                 {VerticalFlow = VerticalFlow.TopToBottom};
             BottomMilestonePanel = new MilestonePanel(connectorLayoutParameters)
@@ -51,8 +52,6 @@ namespace LORBEREL.Core.Visuals
             BottomSwimlanesPanel = new SwimlanesPanel(_connectorLayoutParameters);
             TopGridlinesPanel = new GridlinesPanel(_connectorLayoutParameters);
             BottomGridlinesPanel = new GridlinesPanel(_connectorLayoutParameters);
-
-            _connectorLayoutParameters = connectorLayoutParameters;
         }
 
         public ConnectorsPanel TopConnectorsPanel

@@ -403,16 +403,16 @@ namespace LORBEREL.Core.Visuals
         protected void SetVisualChild<T>(ref T backingField, T newVisual)
             where T : Visual
         {
+            // Adding a visual that is already another child throws before anything changes, so
+            // one visual cannot fill two backing fields of the same parent.
+            if (newVisual != backingField && VisualChildren.Contains(newVisual))
+            {
+                throw new InvalidOperationException(G.Resources.PAI.Core.P_and_P_cannotHaveSameVisualChildTwice);
+            }
+
             if (VisualChildren.Contains(backingField))
             {
                 VisualChildren.Remove(backingField);
-            }
-
-            // Adding a visual that is already a child throws, so one visual cannot fill two
-            // backing fields of the same parent.
-            if (VisualChildren.Contains(newVisual))
-            {
-                throw new InvalidOperationException(G.Resources.PAI.Core.P_and_P_cannotHaveSameVisualChildTwice);
             }
 
             VisualChildren.Add(newVisual);

@@ -165,9 +165,7 @@ namespace LORBEREL.Core.Visuals.Connectors
         /// </summary>
         public static float GetDescent(string fontFamilyName, int fontSize)
         {
-            // The Font is not disposed here, so each call holds a GDI handle until it is
-            // finalized.
-            var font = new System.Drawing.Font(fontFamilyName, fontSize);
+            using var font = new System.Drawing.Font(fontFamilyName, fontSize);
             var fontFamily = font.FontFamily;
             var lineSpacing = fontFamily.GetEmHeight(font.Style);
             var lineDescentBase = font.Size * fontFamily.GetCellDescent(font.Style) / lineSpacing;

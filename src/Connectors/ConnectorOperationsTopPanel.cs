@@ -167,7 +167,7 @@ namespace LORBEREL.Core.Visuals.Connectors
         /// </summary>
         public static float GetInternalLeading(string fontFamilyName, int fontSize)
         {
-            var font = new System.Drawing.Font(fontFamilyName, fontSize);
+            using var font = new System.Drawing.Font(fontFamilyName, fontSize);
             var fontFamily = font.FontFamily;
             var lineSpacing = fontFamily.GetEmHeight(font.Style);
             var lineSpacingWithoutLeading = font.Size * fontFamily.GetCellAscent(font.Style) / lineSpacing + font.Size * fontFamily.GetCellDescent(font.Style) / lineSpacing;

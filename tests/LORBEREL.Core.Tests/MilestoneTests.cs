@@ -76,7 +76,9 @@ namespace LORBEREL.Core.Tests
             {
                 VerticalFlow = flow,
                 ScaleTransformation = Scale,
-                MarkerRectangle = new Rectangle(new Point(0, 0), new Size(Width, 400))
+                MarkerRectangle = new Rectangle(new Point(0, 0), new Size(Width, 400)),
+                // Arranged where an earlier layout left it; the items are placed in its own space.
+                Position = new Point(0, 30)
             };
             var milestones = new List<Milestone>
             {
@@ -112,6 +114,27 @@ namespace LORBEREL.Core.Tests
             Assert.True(panel.Items.Select(v => v.Details.TitleTextElement.Position.Y).Distinct().Count() > 1, "nearby labels are stacked");
             var clusterX = (Scale.DateToSegmentPosition(new DateTime(2024, 9, 1), Width) + Scale.DateToSegmentPosition(new DateTime(2024, 9, 21), Width)) / 2;
             Assert.Equal(clusterX, cluster.Marker.Position.X + cluster.Marker.Size.Width / 2, 6);
+            // The cluster's marker stands on the same panel edge as the milestones' markers.
+            Func<Visual, double> edge = flow == VerticalFlow.TopToBottom ? v => v.Bottom : v => v.Position.Y;
+            Assert.Equal(edge(panel.Items[4].Marker), edge(cluster.Marker), 6);
+        }
+
+        [Fact]
+        public void CentredDetailsAreCentredInTheWidthTheyAreGivenFromTheirOwnX()
+        {
+            var details = new MilestoneDetailsVisual
+            {
+                TitleTextElement = new TextVisual { Text = "Launch", FontSize = 10 },
+                DateTextElement = new TextVisual { Text = "03/15/2024", FontSize = 10 },
+                HorizontalContentAlignment = HorizontalAlignment.Center,
+                Position = new Point(50, 0)
+            };
+            TextMeasure.ApplyTo(details);
+
+            details.Measure(new Size(100, 100));
+            details.Arrange(new Size(100, 100));
+
+            Assert.All(new[] { details.TitleTextElement, details.DateTextElement }, text => Assert.Equal(100, text.Position.X + text.Size.Width / 2, 6));
         }
 
         private static MilestonesClusterVisual CreateCluster(params DateTime[] dates)
@@ -126,7 +149,7 @@ namespace LORBEREL.Core.Tests
                     TitleTextElement = new TextVisual { Text = m.Title, FontSize = 10 },
                     DateTextElement = new TextVisual { Text = "09/01/2024", FontSize = 10 }
                 }).ToList()),
-                Marker = new ShapeVisual { MaxWidth = 10, MaxHeight = 10 }
+                Marker = new ShapeVisual { MinWidth = 10, MinHeight = 10 }
             };
         }
 

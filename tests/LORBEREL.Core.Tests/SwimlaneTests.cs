@@ -193,8 +193,11 @@ namespace LORBEREL.Core.Tests
             Assert.Equal(6 * 5.5, query.GetMilestoneTitleWidth(review, true), 6);
             Assert.Equal(scale.Bottom, query.GetTimebandBottom());
             Assert.InRange(query.GetMilestoneTitleTop(goLive, false), scale.Bottom, query.GetFlagMilestoneMarkerTop(goLive, false) - 13);
-            var reviewMarker = query.GetMilestoneVisual<MilestoneVisual>(review, true).Marker;
+            var reviewVisual = query.GetMilestoneVisual<MilestoneVisual>(review, true);
+            var reviewMarker = reviewVisual.Marker;
             Assert.Equal(scale.Position.X + Scale.DateToSegmentPosition(review.Date, scale.Size.Width), CenterX(reviewMarker), 6);
+            Assert.Equal(reviewMarker.Position.Y, query.GetFlagMilestoneMarkerTop(review, true));
+            Assert.Equal(reviewVisual.Details.TitleTextElement.Position.Y, query.GetMilestoneTitleTop(review, true));
         }
     }
 }

@@ -134,12 +134,51 @@ namespace LORBEREL.Core.Tests
             var secondTask = CreateTask("Second", new DateTime(2024, 4, 1), new DateTime(2024, 5, 1), "Row");
             secondTask.Style.TitlePosition = TaskElementPositions.Above;
             var second = Build(secondTask);
+            // A hidden member of the group was never measured and adds no height.
+            var hidden = Build(CreateTask("Hidden", new DateTime(2024, 8, 1), new DateTime(2024, 9, 1), "Row"));
+            hidden.Visibility = Visibility.Collapsed;
 
-            Layout(first, single, second);
+            Layout(first, single, second, hidden);
 
+            Assert.Equal(single.Marker.Size.Height, first.Marker.Size.Height, 6);
             Assert.Equal(second.Marker.Position.Y, first.Marker.Position.Y, 6);
             Assert.True(second.Marker.Position.Y > 0);
             Assert.Equal(second.Size.Height + second.Margin.Bottom, single.Position.Y, 6);
+        }
+
+        [Fact]
+        public void LabelBelowTheBarNeedsNoRightSlot()
+        {
+            var marker = new ShapeVisual { MinWidth = 20, MaxWidth = 20, MinHeight = 14, MaxHeight = 14 };
+            var below = new TextVisual { Text = "A label wider than the bar", FontSize = 10 };
+            TextMeasure.ApplyTo(below);
+            marker.Measure(new Size(100, 100));
+            below.Measure(new Size(200, 100));
+            var layout = new TaskLayout { Marker = marker, Center = null, FarLeft = null, Left = null, Right = null, Above = null, Below = below };
+
+            layout.Initialize();
+
+            Assert.Equal(14, below.Position.Y, 6);
+        }
+
+        /// <summary>
+        /// A task whose top-centre slot holds the task text gets a line at the bar's middle from
+        /// that slot to the bar when the bottom-centre slot is empty.
+        /// </summary>
+        [Fact]
+        public void HorizontalConnectorRunsFromTheTaskTextToTheBar()
+        {
+            var visual = Build(CreateTask("Build", new DateTime(2024, 3, 1), new DateTime(2024, 5, 10)));
+            Layout(visual);
+            var taskText = visual.TextSlotManager[TaskElementPositions.CenterTop];
+            taskText.PositionRule.SetElemetType(TaskElementType.TaskText);
+
+            var connector = new ProcessTaskConnectors().ProcessHorizontalConnectors(new List<TaskVisual> { visual }, null, null, null, new ConnectorLayoutParameters()).Single();
+
+            var middle = visual.Marker.Position.Y + visual.Marker.Size.Height / 2;
+            Assert.Equal(Visibility.Visible, connector.Visibility);
+            var line = Assert.Single(connector.VisibleSegments);
+            Assert.Equal((taskText.Right, middle, visual.Marker.Position.X, middle), (line.Point1.X, line.Point1.Y, line.Point2.X, line.Point2.Y));
         }
 
         [Fact]

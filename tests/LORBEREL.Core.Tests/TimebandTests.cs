@@ -53,16 +53,23 @@ namespace LORBEREL.Core.Tests
         {
             var scale = new LinearScaleTransformation(Range);
             var today = new DateTime(2024, 10, 15);
-            var band = LayOut(BuildBand(scale, today, markerAbove, new MonthScaleOperations { InactiveMonth = 9 }));
+            var band = BuildBand(scale, today, markerAbove, new MonthScaleOperations { InactiveMonth = 9 });
+            band.ScaleContainer.Padding = new Common.Dom.Styles.Thickness(6, 0, 4, 0);
+            LayOut(band);
 
             var container = band.ScaleContainer;
+            // Scales and the elapsed time lie between the container's paddings.
+            var left = container.Position.X + 6;
+            var width = container.Size.Width - 10;
             var segments = band.Scales.Single().ToList();
             Assert.Equal(12, segments.Count);
             Assert.Equal("Jul 2024", segments[0].Text.Text);
             Assert.Equal(string.Empty, segments[2].Text.Text);
-            Assert.All(segments, s => Assert.Equal(container.Position.X + scale.DateToSegmentPosition(s.Range.Start, container.Size.Width), s.Position.X, 6));
+            // The scale style's foreground, black by default.
+            Assert.All(segments, s => Assert.Equal("0 0 0", $"{s.Text.ForegroundColor.R} {s.Text.ForegroundColor.G} {s.Text.ForegroundColor.B}"));
+            Assert.All(segments, s => Assert.Equal(left + scale.DateToSegmentPosition(s.Range.Start, width), s.Position.X, 6));
             Assert.All(segments.Zip(segments.Skip(1)), p => Assert.Equal(p.First.Position.X + p.First.Size.Width, p.Second.Position.X, 6));
-            Assert.Equal(container.Right, segments.Last().Right, 6);
+            Assert.Equal(left + width, segments.Last().Right, 6);
 
             Assert.Equal("2024", band.LeftEndCaps.Text);
             Assert.Equal("2025", band.RightEndCaps.Text);
@@ -70,8 +77,8 @@ namespace LORBEREL.Core.Tests
             Assert.Equal(container.Right, band.RightEndCaps.Position.X, 6);
             Assert.Equal(800, band.RightEndCaps.Right, 6);
 
-            var todayX = container.Position.X + scale.DateToSegmentPosition(today, container.Size.Width);
-            Assert.Equal(container.Position.X, band.ElapsedTime.Position.X);
+            var todayX = left + scale.DateToSegmentPosition(today, width);
+            Assert.Equal(left, band.ElapsedTime.Position.X);
             Assert.Equal(todayX, band.ElapsedTime.Right, 6);
             var marker = band.TodayMarkerElement;
             var text = band.TodayTextElement;

@@ -315,15 +315,41 @@ namespace LORBEREL.Core.Tests
                 Assert.Equal(0, shift);
         }
 
+        [Fact]
+        public void NegotiationLeavesATimelineWithNothingVisibleWhereItIs()
+        {
+            var timeline = new TimelineVisual(new ConnectorLayoutParameters()) { DataContext = new TimelineDocument() };
+
+            new NegotiateTimebandVerticalPosition(timeline.DataContext, timeline, new Size(960, 540)).Apply();
+
+            Assert.Equal(0, timeline.Position.Y);
+        }
+
+        /// <summary>
+        /// A milestone connector made of two lines keeps the visible pieces of both.
+        /// </summary>
+        [Fact]
+        public void ConnectorKeepsThePiecesOfEachOfItsLines()
+        {
+            Segment Line(double x) => new Segment { Point1 = new Point(x, 0), Point2 = new Point(x, 50) };
+            var connector = new ConnectorVisual { FullSegments = new Dictionary<Segment, List<Segment>> { { Line(10), new List<Segment>() }, { Line(20), new List<Segment>() } } };
+
+            ProcessMilestoneConnectors.CalculateIntersectionWithOtherMilestones(connector, new List<MilestoneVisual>(), Guid.NewGuid());
+
+            Assert.Equal(new double[] { 10, 20 }, connector.VisibleSegments.Select(s => s.Left));
+        }
+
         /// <summary>
         /// A vertical segment from 0 to 100 loses the parts its covers hide; covers are sorted,
-        /// may overlap or reach past the end, and a segment without covers stays whole.
+        /// may overlap, lie inside another or reach past the end, and a segment without covers
+        /// stays whole.
         /// </summary>
         [Theory]
         [InlineData("", "0-100")]
         [InlineData("20-40", "0-20,40-100")]
         [InlineData("60-70,10-30", "0-10,30-60,70-100")]
         [InlineData("10-50,30-60", "0-10,60-100")]
+        [InlineData("10-60,20-30", "0-10,60-100")]
         [InlineData("80-120", "0-80")]
         [InlineData("0-100", "")]
         public void SplittingCutsTheCoveredPartsOutOfASegment(string covers, string expected)

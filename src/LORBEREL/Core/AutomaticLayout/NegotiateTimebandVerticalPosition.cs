@@ -96,11 +96,15 @@ namespace LORBEREL.Core.AutomaticLayout
             var metrics = new List<BoxMetric>();
             BoxMetricCollectorDriver collector = new BoxMetricCollectorDriver(timelineVisual, metrics);
             collector.Render();
-            // Zero-height or non-visible boxes would distort the extents. If none remain, Min
-            // throws InvalidOperationException.
+            // Zero-height or non-visible boxes would distort the extents. If none remain, the
+            // extents are 0 and 0, so the position is left unchanged.
             metrics =
                 metrics.Where(metric => metric.IsVisible && metric.Height > 0).
                 ToList();
+            if (metrics.Count == 0)
+            {
+                return (0, 0);
+            }
             double min = metrics.Min(metric => metric.Top);
 
             double max = metrics.Max(metric => metric.Bottom);

@@ -53,9 +53,8 @@ namespace LORBEREL.Core.BuildersV2
 				var scaleMarkingSegment = CreateTimebandScaleSegmentVisual(interval, stringFormat, segmentIndex, separatorColor);
 				segmentIndex++;
 				PopulateTextVisualStyleAndDataContext(builderParameters, scaleMarkingSegment.Text, style.ScaleStyle);
-				// The segment text takes the band shape background as its foreground color, not a
-				// color from the scale style.
-				scaleMarkingSegment.Text.ForegroundColor = style.ShapeStyle.Background;
+				// The segment text takes the scale style's foreground color.
+				scaleMarkingSegment.Text.ForegroundColor = style.ScaleStyle.Foreground.Color;
 				timebandScaleVisual.Add(scaleMarkingSegment);
 			}
 			return timebandScaleVisual;
