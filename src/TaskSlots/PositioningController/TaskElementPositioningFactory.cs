@@ -30,22 +30,22 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
             {
                 if (isSwimlaneTask)
                 {
-                    this._controller = new TPController(taskStyle);
+                    this._controller = new GroupedSwimlaneTaskPositionController(taskStyle);
                 }
                 else
                 {
-                    this._controller = new LPController(taskStyle);
+                    this._controller = new GroupedTaskPositionController(taskStyle);
                 }
             }
             else
             {
                 if (isSwimlaneTask)
                 {
-                    this._controller = new UPController(taskStyle);
+                    this._controller = new SwimlaneTaskPositionController(taskStyle);
                 }
                 else
                 {
-                    this._controller = new MPController(taskStyle);
+                    this._controller = new TaskPositionController(taskStyle);
                 }
             }
 

@@ -5,12 +5,12 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
     using LORBEREL.Common.Dom.Styles;
 
     /// <summary>
-    /// Grouped non-swimlane table. FarLeft is present but comes last before Hidden, so it is the
-    /// last fallback.
+    /// Non-grouped, non-swimlane table. FarLeft comes first in the dictionary, so
+    /// GetFirstFreePosition checks it before every other slot.
     /// </summary>
-    internal sealed class LPController : TaskElementPositioningControllerBase
+    internal sealed class TaskPositionController : TaskElementPositioningControllerBase
     {
-        public LPController(TaskStyle taskStyle)
+        public TaskPositionController(TaskStyle taskStyle)
             : base(taskStyle)
         {
             this.ResetPositions();
@@ -22,16 +22,12 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
             AvailablePositions = new Dictionary<TaskElementPositions, TaskElementPositionRule>()
                                  {
                                      {
+                                         TaskElementPositions.FarLeft,
+                                         new FarLeftTaskElementPositionRule()
+                                     },
+                                     {
                                          TaskElementPositions.Center,
                                          new CenterTaskElementPositionRule()
-                                     },
-                                     {
-                                         TaskElementPositions.Above,
-                                         new AboveTaskElementPositionRule()
-                                     },
-                                     {
-                                         TaskElementPositions.Below,
-                                         new BelowTaskElementPositionRule()
                                      },
                                      {
                                          TaskElementPositions.UpperLeft,
@@ -42,8 +38,12 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
                                          new TaskElementPositionRule()
                                      },
                                      {
-                                         TaskElementPositions.FarLeft,
-                                         new FarLeftTaskElementPositionRule()
+                                         TaskElementPositions.Above,
+                                         new AboveTaskElementPositionRule()
+                                     },
+                                     {
+                                         TaskElementPositions.Below,
+                                         new BelowTaskElementPositionRule()
                                      },
                                      {
                                          TaskElementPositions.Hidden,

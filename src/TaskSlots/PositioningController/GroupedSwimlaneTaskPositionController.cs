@@ -5,12 +5,12 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
     using LORBEREL.Common.Dom.Styles;
 
     /// <summary>
-    /// Non-grouped swimlane table with no FarLeft slot. The side slots are checked before Above and
-    /// Below.
+    /// Grouped swimlane table with no FarLeft slot, so a style that sets any element to FarLeft
+    /// throws in Initialize.
     /// </summary>
-    internal sealed class UPController : TaskElementPositioningControllerBase
+    internal sealed class GroupedSwimlaneTaskPositionController : TaskElementPositioningControllerBase
     {
-        public UPController(TaskStyle taskStyle)
+        public GroupedSwimlaneTaskPositionController(TaskStyle taskStyle)
             : base(taskStyle)
         {
             this.ResetPositions();
@@ -18,20 +18,12 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
 
         public override void ResetPositions()
         {
-            // The order of the entries sets the fallback order used by GetFirstFreePosition.
+            // Above and Below are checked before the side slots when searching for a free slot.
             AvailablePositions = new Dictionary<TaskElementPositions, TaskElementPositionRule>()
                                  {
                                      {
                                          TaskElementPositions.Center,
                                          new CenterTaskElementPositionRule()
-                                     },
-                                     {
-                                         TaskElementPositions.UpperLeft,
-                                         new TaskElementPositionRule()
-                                     },
-                                     {
-                                         TaskElementPositions.LowerRight,
-                                         new TaskElementPositionRule()
                                      },
                                      {
                                          TaskElementPositions.Above,
@@ -40,6 +32,14 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
                                      {
                                          TaskElementPositions.Below,
                                          new BelowTaskElementPositionRule()
+                                     },
+                                     {
+                                         TaskElementPositions.UpperLeft,
+                                         new TaskElementPositionRule()
+                                     },
+                                     {
+                                         TaskElementPositions.LowerRight,
+                                         new TaskElementPositionRule()
                                      },
                                      {
                                          TaskElementPositions.Hidden,

@@ -5,12 +5,12 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
     using LORBEREL.Common.Dom.Styles;
 
     /// <summary>
-    /// Grouped swimlane table with no FarLeft slot, so a style that sets any element to FarLeft
-    /// throws in Initialize.
+    /// Non-grouped swimlane table with no FarLeft slot. The side slots are checked before Above and
+    /// Below.
     /// </summary>
-    internal sealed class TPController : TaskElementPositioningControllerBase
+    internal sealed class SwimlaneTaskPositionController : TaskElementPositioningControllerBase
     {
-        public TPController(TaskStyle taskStyle)
+        public SwimlaneTaskPositionController(TaskStyle taskStyle)
             : base(taskStyle)
         {
             this.ResetPositions();
@@ -18,20 +18,12 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
 
         public override void ResetPositions()
         {
-            // Above and Below are checked before the side slots when searching for a free slot.
+            // The order of the entries sets the fallback order used by GetFirstFreePosition.
             AvailablePositions = new Dictionary<TaskElementPositions, TaskElementPositionRule>()
                                  {
                                      {
                                          TaskElementPositions.Center,
                                          new CenterTaskElementPositionRule()
-                                     },
-                                     {
-                                         TaskElementPositions.Above,
-                                         new AboveTaskElementPositionRule()
-                                     },
-                                     {
-                                         TaskElementPositions.Below,
-                                         new BelowTaskElementPositionRule()
                                      },
                                      {
                                          TaskElementPositions.UpperLeft,
@@ -40,6 +32,14 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
                                      {
                                          TaskElementPositions.LowerRight,
                                          new TaskElementPositionRule()
+                                     },
+                                     {
+                                         TaskElementPositions.Above,
+                                         new AboveTaskElementPositionRule()
+                                     },
+                                     {
+                                         TaskElementPositions.Below,
+                                         new BelowTaskElementPositionRule()
                                      },
                                      {
                                          TaskElementPositions.Hidden,

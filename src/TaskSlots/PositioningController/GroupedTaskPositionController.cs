@@ -5,12 +5,12 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
     using LORBEREL.Common.Dom.Styles;
 
     /// <summary>
-    /// Non-grouped, non-swimlane table. FarLeft comes first in the dictionary, so
-    /// GetFirstFreePosition checks it before every other slot.
+    /// Grouped non-swimlane table. FarLeft is present but comes last before Hidden, so it is the
+    /// last fallback.
     /// </summary>
-    internal sealed class MPController : TaskElementPositioningControllerBase
+    internal sealed class GroupedTaskPositionController : TaskElementPositioningControllerBase
     {
-        public MPController(TaskStyle taskStyle)
+        public GroupedTaskPositionController(TaskStyle taskStyle)
             : base(taskStyle)
         {
             this.ResetPositions();
@@ -22,12 +22,16 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
             AvailablePositions = new Dictionary<TaskElementPositions, TaskElementPositionRule>()
                                  {
                                      {
-                                         TaskElementPositions.FarLeft,
-                                         new FarLeftTaskElementPositionRule()
-                                     },
-                                     {
                                          TaskElementPositions.Center,
                                          new CenterTaskElementPositionRule()
+                                     },
+                                     {
+                                         TaskElementPositions.Above,
+                                         new AboveTaskElementPositionRule()
+                                     },
+                                     {
+                                         TaskElementPositions.Below,
+                                         new BelowTaskElementPositionRule()
                                      },
                                      {
                                          TaskElementPositions.UpperLeft,
@@ -38,12 +42,8 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
                                          new TaskElementPositionRule()
                                      },
                                      {
-                                         TaskElementPositions.Above,
-                                         new AboveTaskElementPositionRule()
-                                     },
-                                     {
-                                         TaskElementPositions.Below,
-                                         new BelowTaskElementPositionRule()
+                                         TaskElementPositions.FarLeft,
+                                         new FarLeftTaskElementPositionRule()
                                      },
                                      {
                                          TaskElementPositions.Hidden,
