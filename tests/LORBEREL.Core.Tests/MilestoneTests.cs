@@ -29,7 +29,7 @@ namespace LORBEREL.Core.Tests
         }
 
         [Fact]
-        public void J1_BuilderCreatesBandAndOnTaskMilestones()
+        public void BuilderCreatesBandAndOnTaskMilestones()
         {
             var builder = new MilestoneVisualBuilder();
             var parameters = CallerParts.CreateBuilderParameters(Scale);

@@ -60,7 +60,7 @@ namespace LORBEREL.Core.Tests
             visual.VisualChildren.Count == 0 ? new[] { visual } : visual.VisualChildren.SelectMany(Leaves);
 
         /// <summary>
-        /// J5: rows by group id and index; bars start at their start date, markers sit on their
+        /// Rows by group id and index; bars start at their start date, markers sit on their
         /// date, rows stack with their margins.
         /// </summary>
         [Fact]
@@ -146,7 +146,7 @@ namespace LORBEREL.Core.Tests
         }
 
         /// <summary>
-        /// J9 (swimlanes): answers from a laid-out timeline with a lane above and one below the
+        /// Swimlane geometry answers from a laid-out timeline with a lane above and one below the
         /// band; the headers are widened so that rows start where the scale starts, and a
         /// milestone on a swimlane task gets its x from its date.
         /// </summary>

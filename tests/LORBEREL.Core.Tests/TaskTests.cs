@@ -66,7 +66,7 @@ namespace LORBEREL.Core.Tests
         }
 
         [Fact]
-        public void J2_BuilderFillsSlotsAndPanelPlacesBarByItsDates()
+        public void BuilderFillsSlotsAndPanelPlacesBarByItsDates()
         {
             var task = CreateTask("Build", new DateTime(2024, 3, 1), new DateTime(2024, 5, 10));
             task.PercentageComplete = 25;
@@ -182,7 +182,7 @@ namespace LORBEREL.Core.Tests
         }
 
         [Fact]
-        public void J10_ControllersMoveElementsAndWriteThemBackIntoTheStyle()
+        public void ControllersMoveElementsAndWriteThemBackIntoTheStyle()
         {
             var task = CreateTask("Build", new DateTime(2024, 3, 1), new DateTime(2024, 3, 15));
             task.Style = Style(TaskElementPositions.Center, TaskElementPositions.Above, TaskElementPositions.Above, TaskElementPositions.Below, TaskElementPositions.Hidden);

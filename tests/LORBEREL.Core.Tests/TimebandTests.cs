@@ -49,7 +49,7 @@ namespace LORBEREL.Core.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void J3_BandTilesScaleBetweenEndCapsAndMarksToday(bool markerAbove)
+        public void BandTilesScaleBetweenEndCapsAndMarksToday(bool markerAbove)
         {
             var scale = new LinearScaleTransformation(Range);
             var today = new DateTime(2024, 10, 15);
@@ -100,7 +100,7 @@ namespace LORBEREL.Core.Tests
         }
 
         [Fact]
-        public void J4_GridlinesStandAtTheirDatesOverThePanelHeight()
+        public void GridlinesStandAtTheirDatesOverThePanelHeight()
         {
             var dates = new[] { new DateTime(2024, 7, 1), new DateTime(2025, 1, 1), new DateTime(2025, 7, 1) }.ToList();
             var style = new Common.Dom.Styles.GridlinePanelStyle();
@@ -131,7 +131,7 @@ namespace LORBEREL.Core.Tests
         [InlineData(false, false, false, Visibility.Visible)]
         [InlineData(true, false, true, Visibility.Visible)]
         [InlineData(true, true, false, Visibility.Hidden)]
-        public void J7_TodayMarkerGoesBelowUnlessBottomMilestonesTouchIt(bool bottomMilestone, bool topMilestone, bool above, Visibility visibility)
+        public void TodayMarkerGoesBelowUnlessBottomMilestonesTouchIt(bool bottomMilestone, bool topMilestone, bool above, Visibility visibility)
         {
             var scale = new LinearScaleTransformation(Range);
             var today = new DateTime(2024, 10, 15);

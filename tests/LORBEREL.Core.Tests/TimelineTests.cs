@@ -167,7 +167,7 @@ namespace LORBEREL.Core.Tests
             string.Join(",", Enumerable.Range(0, ends.Length / 2).Select(i => FormattableString.Invariant($"{ends[2 * i]:0.###}-{ends[2 * i + 1]:0.###}")));
 
         [Fact]
-        public void J6_PanelsStackAroundTheBand()
+        public void PanelsStackAroundTheBand()
         {
             var t = LayOut().Timeline;
             var scale = t.Timeband.ScaleContainer;
@@ -200,7 +200,7 @@ namespace LORBEREL.Core.Tests
         }
 
         [Fact]
-        public void J8_ConnectorsRunToTheBandAndAreCutWhereTheyCrossOtherElements()
+        public void ConnectorsRunToTheBandAndAreCutWhereTheyCrossOtherElements()
         {
             var doc = LayOut();
             var t = doc.Timeline;
@@ -253,7 +253,7 @@ namespace LORBEREL.Core.Tests
         }
 
         [Fact]
-        public void J9_GeometryQueryAnswersFromTheLaidOutTimeline()
+        public void GeometryQueryAnswersFromTheLaidOutTimeline()
         {
             var doc = LayOut();
             var t = doc.Timeline;
@@ -287,7 +287,7 @@ namespace LORBEREL.Core.Tests
         [InlineData(500, 540, "bottom")]
         [InlineData(270, 540, "none")]
         [InlineData(100, 150, "none")]
-        public void J11_NegotiationMovesTheTimelineByTheOverflowOfOneSide(double bandY, double canvasHeight, string fit)
+        public void NegotiationMovesTheTimelineByTheOverflowOfOneSide(double bandY, double canvasHeight, string fit)
         {
             var doc = LayOut(bandY);
             var query = new GeometryQuery(doc.Timeline);
