@@ -26,8 +26,8 @@ namespace LORBEREL.Example
     }
 
     /// <summary>
-    /// A scale of calendar months: one interval per month of the range, every one active and
-    /// labelled with its month.
+    /// A scale of calendar months: one interval per month of the range, labelled with its month
+    /// and active unless it is InactiveMonth.
     /// </summary>
     public class MonthScaleOperations : ITimescaleOperations, IScaleMarkingOperations, IScaleFormatter
     {

@@ -16,7 +16,7 @@ using LORBEREL.Drivers;
 namespace LORBEREL.Example
 {
     /// <summary>
-    /// The library's one start: builds a small document, lays it out on a 960 x 540 canvas and
+    /// The example's entry point: builds a small document, lays it out on a 960 x 540 canvas and
     /// prints every placed visual, then a few geometry answers.
     /// </summary>
     public static class Program

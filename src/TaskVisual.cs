@@ -307,7 +307,7 @@ namespace LORBEREL.Core.Visuals
 
 					// If no other slot is free, the same Center position comes back and the
 					// element stays where it is, even though it is too wide.
-					TaskElementPositions newPosition = TextSlotManager.GetFirsFreePositionForElementTypeExcluding(slotElement.Type, TaskElementPositions.Center);
+					TaskElementPositions newPosition = TextSlotManager.GetFirstFreePositionForElementTypeExcluding(slotElement.Type, TaskElementPositions.Center);
 
 					if (newPosition != TaskElementPositions.Center)
 					{

@@ -59,7 +59,7 @@ namespace LORBEREL.Core.Visuals
         }
 
         /// <summary>
-        /// Only a title set to FarLeft is placed again, using the FP controller's slot table.
+        /// Only a title set to FarLeft is placed again, using the FarTaskPositionController's slot table.
         /// </summary>
         public static void CheckFarLeftSlot(Common.Dom.Task task)
         {

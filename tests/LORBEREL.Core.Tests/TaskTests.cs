@@ -171,7 +171,7 @@ namespace LORBEREL.Core.Tests
             var visual = Build(CreateTask("Build", new DateTime(2024, 3, 1), new DateTime(2024, 5, 10)));
             Layout(visual);
             var taskText = visual.TextSlotManager[TaskElementPositions.CenterTop];
-            taskText.PositionRule.SetElemetType(TaskElementType.TaskText);
+            taskText.PositionRule.SetElementType(TaskElementType.TaskText);
 
             var connector = new ProcessTaskConnectors().ProcessHorizontalConnectors(new List<TaskVisual> { visual }, null, null, null, new ConnectorLayoutParameters()).Single();
 
@@ -200,7 +200,7 @@ namespace LORBEREL.Core.Tests
             Assert.Equal(HorizontalAlignment.Left, task.Style.TitleStyle.HorizontalAlignment);
             Assert.Equal(TaskElementPositions.Above, task.Style.StartDatePosition);
 
-            // The far left title moves with the FP controller; above holds the dates, so it takes the far right.
+            // The far left title moves with the FarTaskPositionController; above holds the dates, so it takes the far right.
             VisualOperations.CheckFarLeftSlot(task);
 
             Assert.Equal(TaskElementPositions.FarRight, task.Style.TitlePosition);

@@ -34,11 +34,11 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
         /// </summary>
         public void Initialize()
         {
-            AvailablePositions[this._taskStyle.TitlePosition].SetElemetType(Common.TaskElementType.Title);
-            AvailablePositions[this._taskStyle.StartDatePosition].SetElemetType(Common.TaskElementType.StartDate);
-            AvailablePositions[this._taskStyle.EndDatePosition].SetElemetType(Common.TaskElementType.EndDate);
-            AvailablePositions[this._taskStyle.DurationPosition].SetElemetType(Common.TaskElementType.Duration);
-            AvailablePositions[this._taskStyle.PercentageCompletedPosition].SetElemetType(Common.TaskElementType.PercentageCompleted);
+            AvailablePositions[this._taskStyle.TitlePosition].SetElementType(Common.TaskElementType.Title);
+            AvailablePositions[this._taskStyle.StartDatePosition].SetElementType(Common.TaskElementType.StartDate);
+            AvailablePositions[this._taskStyle.EndDatePosition].SetElementType(Common.TaskElementType.EndDate);
+            AvailablePositions[this._taskStyle.DurationPosition].SetElementType(Common.TaskElementType.Duration);
+            AvailablePositions[this._taskStyle.PercentageCompletedPosition].SetElementType(Common.TaskElementType.PercentageCompleted);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
         /// </summary>
         public void SetElementInPosition(Common.TaskElementType elementType, Common.TaskElementPositions position)
         {
-            if (!AvailablePositions[position].IsElementAlowed(elementType))
+            if (!AvailablePositions[position].IsElementAllowed(elementType))
             {
                 throw new InvalidOperationException(string.Format(G.Resources.PAI.Core.VisualController_ElementTypeAndPositionCannnotBeCombined, elementType, position));
             }

@@ -11,8 +11,6 @@ namespace LORBEREL.Core.AutomaticLayout
     /// </summary>
     public sealed class NegotiateTimebandVerticalPosition
     {
-        #region Structural Interests
-
         private const int Padding = 10;
 
         private readonly TimelineDocument _document;
@@ -20,9 +18,6 @@ namespace LORBEREL.Core.AutomaticLayout
         private readonly TimelineVisual _timelineVisual;
 
         private readonly Size _canvasSize;
-        #endregion
-
-        #region Public Externals
 
         public NegotiateTimebandVerticalPosition(TimelineDocument doc, TimelineVisual visual, Size canvasSize)
         {
@@ -42,14 +37,14 @@ namespace LORBEREL.Core.AutomaticLayout
             var metric = CalculateElementsSizeMetric();
 
             // A positive value is how far the lowest visible box goes past the canvas bottom.
-            double containerSize = metric.Bottom - _canvasSize.Height;
+            double bottomOverflow = metric.Bottom - _canvasSize.Height;
 
-            bool growToBottom = containerSize > 0;
+            bool growToBottom = bottomOverflow > 0;
 
             // A negative value is how far the highest visible box sits above 0.
-            double topSize = metric.Top - 0;
+            double topOverflow = metric.Top;
 
-            bool growToTop = topSize < 0;
+            bool growToTop = topOverflow < 0;
 
             if (growToBottom && growToTop || !growToBottom && !growToTop)
             {
@@ -58,24 +53,20 @@ namespace LORBEREL.Core.AutomaticLayout
 
             // A bottom overflow of 30 moves the timeline up by 30. A top overflow of -20 moves it
             // down by 20.
-            double offset = (growToBottom) ? containerSize : topSize;
+            double offset = (growToBottom) ? bottomOverflow : topOverflow;
 
             ProcessGrowth(offset);
         }
 
         private void ProcessGrowth(double offset)
         {
-            var position = _timelineVisual.Position;
-            position = new Point(position.X, position.Y - offset);
-            _timelineVisual.Position = position;
+            _timelineVisual.Position = new Point(_timelineVisual.Position.X, _timelineVisual.Position.Y - offset);
         }
 
         private (double Top, double Bottom) CalculateElementsSizeMetric()
         {
             return new ElementsSizeMetricCalculator().Calculate(_timelineVisual);
         }
-
-        #endregion
     }
 }
 
@@ -94,8 +85,7 @@ namespace LORBEREL.Core.AutomaticLayout
         public (double Top, double Bottom) Calculate(TimelineVisual timelineVisual)
         {
             var metrics = new List<BoxMetric>();
-            BoxMetricCollectorDriver collector = new BoxMetricCollectorDriver(timelineVisual, metrics);
-            collector.Render();
+            new BoxMetricCollectorDriver(timelineVisual, metrics).Render();
             // Zero-height or non-visible boxes would distort the extents. If none remain, the
             // extents are 0 and 0, so the position is left unchanged.
             metrics =
@@ -129,15 +119,14 @@ namespace LORBEREL.Core.AutomaticLayout
 
         protected internal override void RenderTextVisual(TextVisual visual)
         {
-            var metric = new BoxMetric
+            _metrics.Add(new BoxMetric
             {
                 Left = visual.Position.X,
                 Top = visual.Position.Y,
                 Width = visual.Size.Width,
                 Height = visual.Size.Height,
                 IsVisible = visual.Visibility == Visibility.Visible
-            };
-            _metrics.Add(metric);
+            });
         }
 
         protected internal override void RenderShapeVisual(ShapeVisual visual)

@@ -20,7 +20,7 @@ namespace LORBEREL.Core.BuildersV2
 		/// Everything that depends only on the layout range is computed once here, so each call to
 		/// CreateVisual adds segments to the same TimebandScaleVisual instance.
 		/// </summary>
-		public TimelineScaleMarkingsVisualBuilder(LayoutHints layoutHints, ITimescaleOperations timescaleOperations, IScaleMarkingOperations scaleMarkinsOperations, IScaleFormatter scaleMarkingsFormatter)
+		public TimelineScaleMarkingsVisualBuilder(LayoutHints layoutHints, ITimescaleOperations timescaleOperations, IScaleMarkingOperations scaleMarkingOperations, IScaleFormatter scaleMarkingsFormatter)
 		{
 			this.layoutHints = layoutHints;
 			this.scaleMarkingsFormatter = scaleMarkingsFormatter;
@@ -30,7 +30,7 @@ namespace LORBEREL.Core.BuildersV2
 			{
 				Range = layoutDateTimeRange,
 			};
-			scaleMarkingIntervals = scaleMarkinsOperations.GetScaleMarkingIntervals(layoutDateTimeRange);
+			scaleMarkingIntervals = scaleMarkingOperations.GetScaleMarkingIntervals(layoutDateTimeRange);
 			var intervals = timescaleOperations.GetIntervals(layoutDateTimeRange);
 			// Active and inactive intervals are counted separately because each kind gets its own
 			// segment scale transformation, built from both counts.
@@ -49,8 +49,8 @@ namespace LORBEREL.Core.BuildersV2
 			var separatorColor = GetSeparatorColor(style.ScaleStyle);
 			foreach (var interval in scaleMarkingIntervals)
 			{
-				var stringFormat = scaleMarkingsFormatter.GetStringFormat(interval.Key);
-				var scaleMarkingSegment = CreateTimebandScaleSegmentVisual(interval, stringFormat, segmentIndex, separatorColor);
+				var label = scaleMarkingsFormatter.GetStringFormat(interval.Key);
+				var scaleMarkingSegment = CreateTimebandScaleSegmentVisual(interval, label, segmentIndex, separatorColor);
 				segmentIndex++;
 				PopulateTextVisualStyleAndDataContext(builderParameters, scaleMarkingSegment.Text, style.ScaleStyle);
 				// The segment text takes the scale style's foreground color.
@@ -60,57 +60,52 @@ namespace LORBEREL.Core.BuildersV2
 			return timebandScaleVisual;
 		}
 
-		private TimebandScaleSegmentVisual CreateTimebandScaleSegmentVisual(KeyValuePair<DateTimeRange, bool> interval, string stringFormat, int segmentIndex, Color separator)
+		private TimebandScaleSegmentVisual CreateTimebandScaleSegmentVisual(KeyValuePair<DateTimeRange, bool> interval, string label, int segmentIndex, Color separatorColor)
 		{
-			var timebandScaleSegmentVisual = new TimebandScaleSegmentVisual
+			return new TimebandScaleSegmentVisual
 			{
 				Background = new SolidColorBrush(Color.Transparent),
-				Text = CreateIntervalTextVisual(interval, stringFormat, segmentIndex),
+				Text = CreateIntervalTextVisual(interval, label, segmentIndex),
 				Range = interval.Key,
 				IsActive = interval.Value,
-				Separator =  CreateSeparatorLine(separator),
-				MinorTickMarkAbove = CreateMinorTickLineVisual(VisualTimebandElementPart.TickMarkAbove, segmentIndex, separator),
-				MinorTickMarkBelow = CreateMinorTickLineVisual(VisualTimebandElementPart.TickMarkBelow, segmentIndex, separator),
+				Separator =  CreateSeparatorLine(separatorColor),
+				MinorTickMarkAbove = CreateMinorTickLineVisual(VisualTimebandElementPart.TickMarkAbove, segmentIndex, separatorColor),
+				MinorTickMarkBelow = CreateMinorTickLineVisual(VisualTimebandElementPart.TickMarkBelow, segmentIndex, separatorColor),
 			};
-			return timebandScaleSegmentVisual;
 		}
 
-		private TextVisual CreateIntervalTextVisual(KeyValuePair<DateTimeRange, bool> interval, string stringFormat, int segmentIndex)
+		private TextVisual CreateIntervalTextVisual(KeyValuePair<DateTimeRange, bool> interval, string label, int segmentIndex)
 		{
-			var textVisual = new TextVisual(false)
+			return new TextVisual(false)
 			{
 				AutoSizeText = TextAutoSize.Multiline,
-                Text = interval.Value ? stringFormat : string.Empty,
+                Text = interval.Value ? label : string.Empty,
 				ExternalMeasureFunction = layoutHints.ExternalMeasureFunction,
 				Background = new SolidColorBrush(Color.Transparent),
 				VerticalContentAlignment = VerticalAlignment.Center,
 				Name = VisualsIdGenerator.GenerateUniqueId(Guid.Empty, VisualTimelineElementType.Timeband, VisualTimebandElementPart.SegmentText) + segmentIndex
 			};
-		    return textVisual;
 		}
 
-		private LineVisual CreateMinorTickLineVisual(VisualTimebandElementPart partOfSegmentVisual, int segmentIndex, Color separator)
+		private LineVisual CreateMinorTickLineVisual(VisualTimebandElementPart partOfSegmentVisual, int segmentIndex, Color separatorColor)
 		{
-			var lineVisual = new LineVisual
+			return new LineVisual
 			{
 				Thickness = 1,
-				ForegroundColor = separator,
+				ForegroundColor = separatorColor,
 				Visibility = Visibility.Hidden,
 				Name = VisualsIdGenerator.GenerateUniqueId (Guid.Empty, VisualTimelineElementType.Timeband, partOfSegmentVisual) + segmentIndex
 			};
-			return lineVisual;
 		}
 
-		private LineVisual CreateSeparatorLine(Color separator)
+		private LineVisual CreateSeparatorLine(Color separatorColor)
 		{
-			var lineVisual = new LineVisual
+			return new LineVisual
 			{
 				Thickness = 1,
-				ForegroundColor = separator,
+				ForegroundColor = separatorColor,
 				Visibility = Visibility.Hidden
 			};
-
-			return lineVisual;
 		}
 	}
 }

@@ -57,19 +57,19 @@ namespace LORBEREL.Core.Visuals
         public double MilestonePanelHeightAboveTask =>
             ExtendedTask == null ? 0 : Math.Max(0, ExtendedTask.TopRelatedMilestonesPanel.Size.Height - ShapeHeight / 2);
 
-        private Visual Content => VisualType == SwimlaneItemType.Task ? (Visual)Task : Milestone;
+        private Visual Content => VisualType == SwimlaneItemType.Task ? Task : Milestone;
 
         private TaskVisualExtended ExtendedTask => Task?.LegacyTask as TaskVisualExtended;
 
         private ShapeVisual Shape => VisualType == SwimlaneItemType.Task ? Task.LegacyTask.Marker : Milestone.Marker;
 
-        private Visual LeftSlot => VisualType == SwimlaneItemType.Task ? (Visual)Task.LegacyTask.LeftSlot : Milestone.LeftDetailsSlot;
+        private Visual LeftSlot => VisualType == SwimlaneItemType.Task ? Task.LegacyTask.LeftSlot : Milestone.LeftDetailsSlot;
 
-        private Visual RightSlot => VisualType == SwimlaneItemType.Task ? (Visual)Task.LegacyTask.RightSlot : Milestone.RightDetailsSlot;
+        private Visual RightSlot => VisualType == SwimlaneItemType.Task ? Task.LegacyTask.RightSlot : Milestone.RightDetailsSlot;
 
-        private Visual AboveSlot => VisualType == SwimlaneItemType.Task ? (Visual)Task.LegacyTask.AboveSlot : Milestone.TopDetailsSlot;
+        private Visual AboveSlot => VisualType == SwimlaneItemType.Task ? Task.LegacyTask.AboveSlot : Milestone.TopDetailsSlot;
 
-        private Visual BelowSlot => VisualType == SwimlaneItemType.Task ? (Visual)Task.LegacyTask.BelowSlot : Milestone.BottomDetailsSlot;
+        private Visual BelowSlot => VisualType == SwimlaneItemType.Task ? Task.LegacyTask.BelowSlot : Milestone.BottomDetailsSlot;
 
         /// <summary>
         /// Height from the top of the labels above the shape down to the shape's centre.

@@ -29,7 +29,7 @@ namespace LORBEREL.Core.Visuals
         internal void AddTaskElement(TaskTextElement element)
         {
             AddVisualChild(element);
-            PositionRule.SetElemetType(element.Type);
+            PositionRule.SetElementType(element.Type);
         }
 
         internal void RemoveTaskElement(TaskTextElement element)

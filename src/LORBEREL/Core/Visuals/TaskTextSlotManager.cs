@@ -84,7 +84,7 @@ namespace LORBEREL.Core.Visuals
         /// The first placed position other than the excluded one whose rule has room for the type;
         /// the excluded position when there is none.
         /// </summary>
-        public TaskElementPositions GetFirsFreePositionForElementTypeExcluding(TaskElementType type, TaskElementPositions excluded)
+        public TaskElementPositions GetFirstFreePositionForElementTypeExcluding(TaskElementType type, TaskElementPositions excluded)
         {
             return LayoutPositions
                 .Where(position => position != excluded && _slots[position].PositionRule.IsPositionAvailable(type))

@@ -2,20 +2,15 @@ using System.Collections.Generic;
 using LORBEREL.Common;
 using LORBEREL.Common.Dom.Styles;
 using LORBEREL.Core.Visuals.TaskSlots.PositioningController;
-using LORBEREL.Core;
 
 namespace LORBEREL.Schemas.Default6.AutomaticLayout
 {
-    #region Nested Types
-
     /// <summary>
-    /// Maps every task element position to the rule that governs it. Opposite uses the far-left
+    /// Maps each position it serves to the rule that governs it. Opposite uses the far-left
     /// rule, and Hidden keeps its own hidden rule.
     /// </summary>
     internal sealed class FarEdgeTaskPositionController : TaskElementPositioningControllerBase
     {
-        #region Public Externals
-
         public FarEdgeTaskPositionController(TaskStyle taskStyle)
             : base(taskStyle)
         {
@@ -41,9 +36,5 @@ namespace LORBEREL.Schemas.Default6.AutomaticLayout
                 { TaskElementPositions.Opposite, new FarLeftTaskElementPositionRule() }
             };
         }
-
-        #endregion
     }
-
-    #endregion
 }

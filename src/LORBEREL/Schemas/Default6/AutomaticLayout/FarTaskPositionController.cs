@@ -2,20 +2,15 @@ using System.Collections.Generic;
 using LORBEREL.Common;
 using LORBEREL.Common.Dom.Styles;
 using LORBEREL.Core.Visuals.TaskSlots.PositioningController;
-using LORBEREL.Core;
 
 namespace LORBEREL.Schemas.Default6.AutomaticLayout
 {
-    #region Nested Types
-
     /// <summary>
     /// Like the far-edge controller, but here both Opposite and Hidden resolve to the far-left
-    /// rule, so a hidden element is still placed on the far left.
+    /// rule, so a hidden element, like a far-left one, may only be a title.
     /// </summary>
     internal sealed class FarTaskPositionController : TaskElementPositioningControllerBase
     {
-        #region Public Externals
-
         public FarTaskPositionController(TaskStyle taskStyle)
             : base(taskStyle)
         {
@@ -41,9 +36,5 @@ namespace LORBEREL.Schemas.Default6.AutomaticLayout
                 { TaskElementPositions.Hidden, new FarLeftTaskElementPositionRule() }
             };
         }
-
-        #endregion
     }
-
-    #endregion
 }

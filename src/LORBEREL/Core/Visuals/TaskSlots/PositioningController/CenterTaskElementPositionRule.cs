@@ -8,9 +8,9 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
     /// </summary>
     public class CenterTaskElementPositionRule : TaskElementPositionRule
     {
-        public override bool IsElementAlowed(TaskElementType type)
+        public override bool IsElementAllowed(TaskElementType type)
         {
-            return type == TaskElementType.PercentageCompleted || base.IsElementAlowed(type);
+            return type == TaskElementType.PercentageCompleted || base.IsElementAllowed(type);
         }
     }
 }

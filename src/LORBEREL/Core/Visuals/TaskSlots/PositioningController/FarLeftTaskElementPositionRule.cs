@@ -7,7 +7,7 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
     /// </summary>
     public class FarLeftTaskElementPositionRule : TaskElementPositionRule
     {
-        public override bool IsElementAlowed(TaskElementType type)
+        public override bool IsElementAllowed(TaskElementType type)
         {
             return type == TaskElementType.Title;
         }

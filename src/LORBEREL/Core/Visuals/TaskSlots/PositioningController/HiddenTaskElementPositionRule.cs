@@ -9,7 +9,7 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
     {
         protected override int Capacity => int.MaxValue;
 
-        public override bool IsElementAlowed(TaskElementType type)
+        public override bool IsElementAllowed(TaskElementType type)
         {
             return true;
         }

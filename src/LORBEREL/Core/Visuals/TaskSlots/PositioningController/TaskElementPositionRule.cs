@@ -18,7 +18,7 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
         /// </summary>
         protected virtual int Capacity => 1;
 
-        public virtual void SetElemetType(TaskElementType type)
+        public virtual void SetElementType(TaskElementType type)
         {
             foreach (TaskElementType elementType in type.GetElementList())
             {
@@ -29,7 +29,7 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
             }
         }
 
-        public virtual bool IsElementAlowed(TaskElementType type)
+        public virtual bool IsElementAllowed(TaskElementType type)
         {
             switch (type)
             {
@@ -51,7 +51,7 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
         /// </summary>
         public virtual List<TaskElementType> AddElementType(TaskElementType type)
         {
-            SetElemetType(type);
+            SetElementType(type);
 
             List<TaskElementType> shiftedElements = new List<TaskElementType>();
             while (CountPlaces(_elementTypes) > Capacity)
@@ -66,7 +66,7 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
 
         public virtual bool IsPositionAvailable(TaskElementType type)
         {
-            return IsElementAlowed(type) && CountPlaces(_elementTypes.Union(type.GetElementList())) <= Capacity;
+            return IsElementAllowed(type) && CountPlaces(_elementTypes.Union(type.GetElementList())) <= Capacity;
         }
 
         public virtual bool HasElement(TaskElementType type)
