@@ -13,14 +13,14 @@ namespace LORBEREL.Core.Visuals
         private ShapeVisual _marker;
         private K _details;
         /// <summary>
-        /// Stored only; the layout code shown here never reads this alignment.
+        /// Which side of its date the milestone's payload goes; the milestone panels read it.
         /// </summary>
-        private HorizontalAlignment _markerHorizontialAlignment;
+        private HorizontalAlignment _markerHorizontalAlignment;
 
         public HorizontalAlignment MarkerHorizontalAlignment
         {
-            get => _markerHorizontialAlignment;
-            set => _markerHorizontialAlignment = value;
+            get => _markerHorizontalAlignment;
+            set => _markerHorizontalAlignment = value;
         }
 
         public K Details
@@ -92,52 +92,52 @@ namespace LORBEREL.Core.Visuals
             {
                 // Room to the right of Left after the marker, both margins and the gap. Example:
                 // available 800, Left 700, marker 20, margins 0, gap 5 gives 75.
-                var Width = availableSize.Width - Left - Marker.DesiredSize.Width - Marker.Margin.Left -
+                var detailsWidth = availableSize.Width - Left - Marker.DesiredSize.Width - Marker.Margin.Left -
                             Marker.Margin.Right - Details.Margin.Left - Details.Margin.Right -
                             _flagUpperMarginSpacingValueMeasureInPixel;
                 // When padding leaves no room, the unconstrained width is kept instead of
                 // measuring at zero or a negative width.
-                if (Width - Details.Padding.Left - Details.Padding.Right <= 0)
-                    Width = Details.DesiredSize.Width;
+                if (detailsWidth - Details.Padding.Left - Details.Padding.Right <= 0)
+                    detailsWidth = Details.DesiredSize.Width;
 
-                Details.Measure(new Size(Width, availableSize.Height));
+                Details.Measure(new Size(detailsWidth, availableSize.Height));
             }
             else if (DataContext.Style.Shape == MilestoneShapes.ArrowLeft)
             {
                 // ArrowLeft puts the details to the left of the marker, so the room is what lies
                 // left of Left, less the marker and the gap.
-                double details_width =
+                double detailsWidth =
                     Left - (Marker.DesiredSize.Width + Marker.Margin.Left + Marker.Margin.Right +
                             _flagUpperMarginSpacingValueMeasureInPixel);
 
-                if (details_width <= 0)
-                    details_width = Details.DesiredSize.Width;
+                if (detailsWidth <= 0)
+                    detailsWidth = Details.DesiredSize.Width;
 
-                Details.Measure(new Size(details_width, availableSize.Height));
+                Details.Measure(new Size(detailsWidth, availableSize.Height));
             }
             else
             {
                 // Centred details: checks whether half the text width plus the gap would cross the
                 // left edge. Example: Left 30, width 100 gives 30 - 55 = -25.
-                double param_details_width = Left - (Details.DesiredSize.Width / 2 + _flagUpperMarginSpacingValueMeasureInPixel);
+                double leftRoom = Left - (Details.DesiredSize.Width / 2 + _flagUpperMarginSpacingValueMeasureInPixel);
 
-                if (param_details_width < 0)
+                if (leftRoom < 0)
                 {
-                    param_details_width = Left - _flagUpperMarginSpacingValueMeasureInPixel;
+                    leftRoom = Left - _flagUpperMarginSpacingValueMeasureInPixel;
                     // Width is twice the distance to the left edge so the centred text fits on
                     // both sides; with Left 30 that is 50.
-                    Details.Measure(new Size(param_details_width * 2, availableSize.Height));
+                    Details.Measure(new Size(leftRoom * 2, availableSize.Height));
                     return;
                 }
                 else
                 {
                     // Right edge of the centred details; if it reaches the available width, the
                     // width becomes twice the room on the right.
-                    double ritghtx = Left + Details.DesiredSize.Width / 2 + _flagUpperMarginSpacingValueMeasureInPixel;
-                    if (ritghtx >= availableSize.Width)
+                    double rightX = Left + Details.DesiredSize.Width / 2 + _flagUpperMarginSpacingValueMeasureInPixel;
+                    if (rightX >= availableSize.Width)
                     {
-                        ritghtx = availableSize.Width - Left - _flagUpperMarginSpacingValueMeasureInPixel;
-                        Details.Measure(new Size(ritghtx * 2, availableSize.Height));
+                        rightX = availableSize.Width - Left - _flagUpperMarginSpacingValueMeasureInPixel;
+                        Details.Measure(new Size(rightX * 2, availableSize.Height));
                         return;
                     }
                 }
@@ -151,7 +151,7 @@ namespace LORBEREL.Core.Visuals
             Details.Arrange(Details.DesiredSize);
             Marker.Arrange(Marker.DesiredSize);
 
-            Size availableSize = new Size(0, 0);
+            Size arrangedSize = new Size(0, 0);
 
             // Layout is chosen by the marker's ShapeType, while measuring went by the style's
             // MilestoneShapes, so the two must agree for sizes to match.
@@ -160,19 +160,19 @@ namespace LORBEREL.Core.Visuals
                 case ShapeTypes.SolidPyramid:
                 case ShapeTypes.OutlinePyramid:
                 case ShapeTypes.Flag:
-                    availableSize = ArrangeOverrideFlagAboveTimeband(finalSize);
+                    arrangedSize = ArrangeOverrideFlagAboveTimeband(finalSize);
                     break;
 
                 case ShapeTypes.ArrowLeft:
-                    availableSize = ArrangeOverrideArrowLeftAboveTimeband(finalSize);
+                    arrangedSize = ArrangeOverrideArrowLeftAboveTimeband(finalSize);
                     break;
 
                 default:
-                    availableSize = ArrangeOverrideNonFlagAboveTimeband(finalSize);
+                    arrangedSize = ArrangeOverrideNonFlagAboveTimeband(finalSize);
                     break;
             }
 
-            return base.ArrangeOverride(availableSize);
+            return base.ArrangeOverride(arrangedSize);
         }
 
         protected virtual Size ArrangeOverrideNonFlagAboveTimeband(Size finalSize)
@@ -182,7 +182,7 @@ namespace LORBEREL.Core.Visuals
             Details.Position = new Point(Details.DesiredSize.GetLeftOffset(DesiredSize.Width), Position.Y);
             Marker.Position =
                 new Point((finalSize.Width - Marker.Size.Width) / 2, Position.Y + finalSize.Height - Marker.DesiredSize.Height);
-            return new Size(DesiredSize);
+            return DesiredSize;
         }
 
         private Size ArrangeOverrideFlagAboveTimeband(Size finalSize)
@@ -195,18 +195,18 @@ namespace LORBEREL.Core.Visuals
                     Position.Y);
 
             // Half the connector line weight is added so the marker clears the line stroke.
-            var MarkerLeftMargin = Marker.Margin.Left + DataContext.Style.ConnectorStyle.LineWeight / 2;
+            var markerLeft = Marker.Margin.Left + DataContext.Style.ConnectorStyle.LineWeight / 2;
             // The shorter part is centred vertically against the taller one; the taller one sets
             // the returned height.
             if ((Marker.Size.Height) > (Details.Size.Height))
             {
-                Marker.Position = new Point(MarkerLeftMargin, Marker.Margin.Top);
+                Marker.Position = new Point(markerLeft, Marker.Margin.Top);
                 Details.Position =
                     new Point(Details.Position.X, (Marker.Size.Height - Details.Size.Height) / 2);
             }
             else
             {
-                Marker.Position = new Point(MarkerLeftMargin, (Details.Size.Height - Marker.Size.Height) / 2);
+                Marker.Position = new Point(markerLeft, (Details.Size.Height - Marker.Size.Height) / 2);
             }
 
             return new Size(DesiredSize.Width, Math.Max(Marker.Size.Height, Details.Size.Height));
@@ -224,19 +224,19 @@ namespace LORBEREL.Core.Visuals
         {
             // Details sit at the left, and the marker follows the full details width with its
             // margins.
-            var MarkerLeftPadding = Details.Margin.Left;
-            var DetailsLeftMargin = (double)(Details.DesiredSize.Width + Details.Margin.Left + Details.Margin.Right +
-                              Marker.Padding.Left);
+            var detailsLeft = Details.Margin.Left;
+            var markerLeft = Details.DesiredSize.Width + Details.Margin.Left + Details.Margin.Right +
+                             Marker.Padding.Left;
 
             if (Marker.Size.Height > Details.Size.Height)
             {
-                Marker.Position = new Point(DetailsLeftMargin, Marker.Margin.Top);
-                Details.Position = new Point(MarkerLeftPadding, (Marker.Size.Height - Details.Size.Height) / 2);
+                Marker.Position = new Point(markerLeft, Marker.Margin.Top);
+                Details.Position = new Point(detailsLeft, (Marker.Size.Height - Details.Size.Height) / 2);
             }
             else
             {
-                Marker.Position = new Point(DetailsLeftMargin, (Details.Size.Height - Marker.Size.Height) / 2);
-                Details.Position = new Point(MarkerLeftPadding, Position.Y);
+                Marker.Position = new Point(markerLeft, (Details.Size.Height - Marker.Size.Height) / 2);
+                Details.Position = new Point(detailsLeft, Position.Y);
             }
 
             return new Size(DesiredSize.Width, Math.Max(Marker.Size.Height, Details.Size.Height));
@@ -278,23 +278,23 @@ namespace LORBEREL.Core.Visuals
         /// </summary>
         public double CalcFlagMilestoneTitleTopPositionFromMarkerPosition(double flagMarkerTop)
         {
-            var param_PayloadFootPrint = GetPayloadBoundingBox();
+            var payloadSize = GetPayloadBoundingBox();
 
             // Below the timeband, the title is placed so the payload is centred on the marker's
             // middle, then lifted by the title height.
             if (DataContext.Style.IsBelowTimeband)
             {
                 //Flag Below the Timeband
-                return flagMarkerTop + (Marker.Size.Height / 2) + (param_PayloadFootPrint.Height / 2) -
+                return flagMarkerTop + (Marker.Size.Height / 2) + (payloadSize.Height / 2) -
                        Details.TitleTextElement.Size.Height;
             }
             else
             {
                 //Flag Above the Timeband
-                var FlagMilestoneExtendedValue = param_PayloadFootPrint.Height - Marker.Size.Height;
+                var overhang = payloadSize.Height - Marker.Size.Height;
 
-                FlagMilestoneExtendedValue = FlagMilestoneExtendedValue / 2;
-                return flagMarkerTop - FlagMilestoneExtendedValue;
+                overhang = overhang / 2;
+                return flagMarkerTop - overhang;
             }
         }
     }

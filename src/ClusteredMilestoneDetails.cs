@@ -58,7 +58,7 @@ namespace LORBEREL.Core.Visuals
                 details.Arrange(details.DesiredSize);
 
                 details.Position = new Point(horizontalPosition, verticalPosition);
-                verticalPosition += details.Size.Height; //next cluster will start after previous
+                verticalPosition += details.Size.Height; // the next caption starts below this one
             }
 
             return base.ArrangeOverride(finalSize);

@@ -25,10 +25,8 @@ namespace LORBEREL.Core.Visuals
 
 		protected override Size ArrangeOverride(Size finalSize)
 		{
-			foreach (var item in Items)
+			foreach (var gridline in Items)
 			{
-				var gridline = item;
-
 				// The x position is derived from the gridline's date and the arranged width, so
 				// every line moves whenever the panel is resized.
 				var position = ScaleTransformation.DateToSegmentPosition(gridline.DateAsHorizontalPosition, finalSize.Width);

@@ -87,8 +87,8 @@ namespace LORBEREL.Core.Visuals
 			// positions as they were.
 			if (HorizontalContentAlignment == HorizontalAlignment.Center)
 			{
-				// Integer halving shifts centred texts toward the larger padding, e.g. left 10 and
-				// right 4 gives 3.
+				// Centring between the paddings moves the texts by half their difference, halved as
+				// integers, e.g. left 10 and right 4 moves them 3 to the right.
 				int delta = (Padding.Left - Padding.Right) / 2;
 				first.Position = new Point(Position.X + first.DesiredSize.GetLeftOffset(finalSize.Width) + delta, Position.Y + Padding.Top + first.Margin.Top);
 				// The second text starts below the first one's origin plus its bottom margin, the

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LORBEREL.Common;
-using LORBEREL.Common.Dom;
 using LORBEREL.Core.Impa;
 using LORBEREL.Core.ArrangeStrategy;
 
@@ -72,13 +71,13 @@ namespace LORBEREL.Core.Visuals
         return base.ArrangeOverride(finalSize);
       // Every item must be a MilestoneOnTaskVisual, otherwise the cast throws.
       _items.ForEach(SetMilestoneCustomSize);
-      var finalSize2 = CreateOnTaskItemImpaAndArrangeItems(finalSize);      
+      var arrangedSize = CreateOnTaskItemImpaAndArrangeItems(finalSize);      
 
-      return base.ArrangeOverride(finalSize2);      
+      return base.ArrangeOverride(arrangedSize);      
     }
 
     /// <summary>
-    /// Creates an instance of IImpaItem and sets appropriate properties
+    /// Builds the Impa items, places them, arranges the label visuals and returns the panel size.
     /// </summary>
     /// <param name="finalSize"></param>
     /// <returns></returns>
@@ -87,7 +86,6 @@ namespace LORBEREL.Core.Visuals
       double boundsTop = 0;
       var impa = GetOnTaskMilestonesImpaItems(MarkerRectangle.Size.Width, finalSize.Height);
 
-      // Get's the total height of impa plus attachment height      
       ImpaImpl impaImpl = new ImpaImpl();
       impaImpl.PlaceMilestones(impa, finalSize.Width, ImpaOptions);
       // ImpaImpl returns tops measured upward. The largest one becomes the panel height, and the
@@ -99,7 +97,7 @@ namespace LORBEREL.Core.Visuals
         impaItemData.Top = boundsTop - impaItemData.Top;
       }
       double height = boundsTop;           
-      var finalSize2 = new Size(DesiredSize.Width, height);
+      var arrangedSize = new Size(DesiredSize.Width, height);
 
       // Reserved marker entries only shape the layout and are not arranged. Only the label
       // entries, matched by milestone id, get a position.
@@ -108,19 +106,18 @@ namespace LORBEREL.Core.Visuals
        (i) => i.DataContext.Id,
        (d) => d.MilestoneId,
        (i, d) => new { Visual = i, ImpaData = d }
-       ).Where(i => i.ImpaData.IsReserved == false).Select(i => new { Visual = i.Visual, ImpaData = i.ImpaData }))
+       ).Where(i => i.ImpaData.IsReserved == false))
       {       
-        double top = height - item.ImpaData.Top;
-        Size size = new Size(item.Visual.DesiredSize.Width, top);
+        double itemHeight = height - item.ImpaData.Top;
+        Size size = new Size(item.Visual.DesiredSize.Width, itemHeight);
         item.Visual.Arrange(size);
-        double yPosition = item.ImpaData.Top;
-        item.Visual.Position = new Point(item.ImpaData.Left, yPosition);
+        item.Visual.Position = new Point(item.ImpaData.Left, item.ImpaData.Top);
       }
       if (VerticalFlow == VerticalFlow.TopToBottom)
       {
         FlipVertical(height);
       }
-      return finalSize2;
+      return arrangedSize;
     }
 
     private List<ImpaItemData> CreateOnTaskItemImpaItem(MilestoneVisual visual, double taskWidth, double taskHeight)
@@ -211,10 +208,10 @@ namespace LORBEREL.Core.Visuals
     /// Only milestones without a pole reserve space, at their marker's size and fixed top.
     /// Milestones with a pole get no entry.
     /// </summary>
-    private List<ImpaItemData> CreateOnTaskItemImpaItemFromCollection(double taskWidth, List<MilestoneVisual> reservedImpaItems)
+    private List<ImpaItemData> CreateOnTaskItemImpaItemFromCollection(double taskWidth, List<MilestoneVisual> milestones)
     {
-      var resultingImpaItems = new List<ImpaItemData>(reservedImpaItems.Count);
-      foreach (var visual in reservedImpaItems)
+      var resultingImpaItems = new List<ImpaItemData>(milestones.Count);
+      foreach (var visual in milestones)
       {
         if (!visual.DataContext.HasPole)
         {

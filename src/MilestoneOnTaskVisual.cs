@@ -1,6 +1,5 @@
 using System;
 using LORBEREL.Common;
-using LORBEREL.Common.Dom;
 
 namespace LORBEREL.Core.Visuals
 {
@@ -30,12 +29,12 @@ namespace LORBEREL.Core.Visuals
           // of finalSize.
           Marker.Position = new Point((finalSize.Width - Marker.Size.Width) / 2, Position.Y + finalSize.Height - bottomVerticalPadding);          
 
-          return new Size(DesiredSize);
+          return DesiredSize;
         }
 
         /// <summary>
-        /// Same formula as the panel's GetTop, so the marker lines up with the space reserved for
-        /// it.
+        /// Same formula as the panel's GetTop for Bottom and Center (for Top the panel also keeps at
+        /// least half the task height), so the marker lines up with the space reserved for it.
         /// </summary>
         private double GetBottomVerticalPadding()
         {

@@ -96,7 +96,7 @@ namespace LORBEREL.Core.Visuals
             // The total height is the larger of the tallest cluster and the highest placed Top. An
             // empty list contributes zero, so Max is never called on an empty sequence.
             totalHeight = Math.Max(totalHeight, impaList.Count == 0 ? 0 : impaList.Max(x => x.Top));
-            // Flip data according to vertical flow direction
+            // Turn the upward Tops into downward offsets from the panel top
             foreach (var item in impaList)
             {
                 // Placement works upward from the axis, so subtracting from the tallest Top turns
@@ -125,8 +125,7 @@ namespace LORBEREL.Core.Visuals
                 var height = desiredHeight - pair.ImpaData.Top;
                 var size = new Size(pair.Visual.DesiredSize.Width, height);
                 pair.Visual.Arrange(size);
-                var top = pair.ImpaData.Top;
-                pair.Visual.Position = new Point(pair.ImpaData.Left, top);
+                pair.Visual.Position = new Point(pair.ImpaData.Left, pair.ImpaData.Top);
             }
 
             // Arrange clusters

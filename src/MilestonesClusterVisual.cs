@@ -57,7 +57,7 @@ namespace LORBEREL.Core.Visuals
 
 		public virtual Size GetPayloadBoundingBox()
 		{
-			return new Size(Details.DesiredSize.Width, Details.DesiredSize.Height);
+			return Details.DesiredSize;
 		}
 
 		public static implicit operator Rectangle(MilestonesClusterVisual x) => new Rectangle(x.Position, x.Size);

@@ -77,7 +77,7 @@ namespace LORBEREL.Core.Visuals
         /// <summary>
         /// Picks one centre line for the whole row as the largest half-height any item needs above
         /// it. Starting at zero means a row of zero-height items puts the line at 0. Example: left
-        /// slots 40 and 20, right 10, above offset 30 gives 20.
+        /// slots 40 and 20, right 10, above offset 30 gives 30.
         /// </summary>
         private double CalcMainlineY()
         {
@@ -88,13 +88,13 @@ namespace LORBEREL.Core.Visuals
                 var halfLeftHeight          = inputDto.LeftSlotHeight    / 2;
                 // Reserve above the centre line the larger of the label offset and half the shape
                 // plus the milestone panel above it, so the panel never overlaps labels.
-                var halfAboveHeight         = Math.Max(VisualOperations.CalcItemAboveTop(inputDto.AboveSlotWidth, inputDto.AboveSlotHeight, inputDto.ShapeHeight, inputDto.ShapeWidth, inputDto.RightSlotHeight, inputDto.LeftSlotHeight), inputDto.MilestonePanelHeightAboveTask + inputDto.ShapeHeight/2);
+                var aboveHeight             = Math.Max(VisualOperations.CalcItemAboveTop(inputDto.AboveSlotWidth, inputDto.AboveSlotHeight, inputDto.ShapeHeight, inputDto.ShapeWidth, inputDto.RightSlotHeight, inputDto.LeftSlotHeight), inputDto.MilestonePanelHeightAboveTask + inputDto.ShapeHeight/2);
                 var halfRightHeight         = inputDto.RightSlotHeight   / 2;
 
                 var candidates = new List<double>
                 {
                     halfLeftHeight,
-                    halfAboveHeight,
+                    aboveHeight,
                     halfRightHeight,
                     mainLineY
                 };

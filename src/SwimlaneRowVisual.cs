@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LORBEREL.Common;
-using LORBEREL.Core.Impa;
 
 namespace LORBEREL.Core.Visuals
 {
@@ -58,13 +57,8 @@ namespace LORBEREL.Core.Visuals
 
         protected override Size ArrangeOverride(Size finalSize)
         {
-            var tasks = new List<TaskVisual>();
-
             foreach (SwimlaneItemVisual swimlaneItemVisual in Items)
             {
-                if (swimlaneItemVisual.VisualType == SwimlaneItemType.Task)
-                    tasks.Add(swimlaneItemVisual.Task.LegacyTask);
-
                 swimlaneItemVisual.Arrange(finalSize);
             }
 
@@ -113,7 +107,7 @@ namespace LORBEREL.Core.Visuals
 
         private void CalcTaskAndMilestonesLayout()
         {
-            var candidates = Items.Select(x => new SwimlaneRowLayoutCalculator.InputDto
+            var layoutInputs = Items.Select(x => new SwimlaneRowLayoutCalculator.InputDto
             {
                 ItemId = x.Id,
                 LeftSlotHeight = x.LeftSlotHeight,
@@ -127,7 +121,7 @@ namespace LORBEREL.Core.Visuals
 
             });
 
-            var calculator = new SwimlaneRowLayoutCalculator(candidates.ToList());
+            var calculator = new SwimlaneRowLayoutCalculator(layoutInputs.ToList());
             var output = calculator.CalcLayout();
 
             // Items match results by id, so two items sharing an id would both get both results
@@ -144,27 +138,25 @@ namespace LORBEREL.Core.Visuals
 
         private void ArrangeTask(SwimlaneItemVisual item)
         {
-            LORBEREL.Core.Impa.ScaleTransformation.IScaleTransformation scaleTransformation = ScaleTransformation;
             DateTime taskStartDate = item.Task.DataContext.TaskDefinition.StartDate;
             // The bar's start date maps to an x on the scale; the left slot width is then
             // subtracted so the bar itself, not its left label, begins at the date.
-            double taskSegawy = scaleTransformation.DateToSegmentPosition(taskStartDate, MarkerRectangle.Size.Width);
-            taskSegawy = taskSegawy - item.Task.LegacyTask.LeftSlot.Size.Width;
+            double left = ScaleTransformation.DateToSegmentPosition(taskStartDate, MarkerRectangle.Size.Width);
+            left = left - item.Task.LegacyTask.LeftSlot.Size.Width;
 
-            item.Position = new Point(taskSegawy, item.Position.Y);
+            item.Position = new Point(left, item.Position.Y);
         }
 
         private void ArrangeMilestone(SwimlaneItemVisual item)
         {
-            LORBEREL.Core.Impa.ScaleTransformation.IScaleTransformation scaleTransformation = ScaleTransformation;
-            DateTime taskStartDate = item.Milestone.DataContext.DateTime;
-            double taskSegawy = scaleTransformation.DateToSegmentPosition(taskStartDate, MarkerRectangle.Size.Width);
+            DateTime milestoneDate = item.Milestone.DataContext.DateTime;
+            double left = ScaleTransformation.DateToSegmentPosition(milestoneDate, MarkerRectangle.Size.Width);
             // Shifts left by the widest reach of the labels left of the marker centre, then by
             // half the marker, so the marker centre sits on the date.
-            taskSegawy = taskSegawy - CalcMilestoneOffsetMarkerFromPosition(item.Milestone);
-            taskSegawy = taskSegawy - item.Milestone.Marker.Size.Width / 2;
+            left = left - CalcMilestoneOffsetMarkerFromPosition(item.Milestone);
+            left = left - item.Milestone.Marker.Size.Width / 2;
 
-            item.Position = new Point(taskSegawy, item.Position.Y);
+            item.Position = new Point(left, item.Position.Y);
         }
 
         /// <summary>
@@ -174,12 +166,12 @@ namespace LORBEREL.Core.Visuals
         /// </summary>
         private double CalcMilestoneOffsetMarkerFromPosition(SwimlaneMilestoneVisual milestone)
         {
-            var produce = new List<double>();
-            produce.Add(milestone.TopDetailsSlot.DesiredSize.Width/2  - milestone.Marker.DesiredSize.Width/2);
-            produce.Add(milestone.LeftDetailsSlot.DesiredSize.Width   + milestone.Marker.Margin.Left);
-            produce.Add(milestone.BottomDetailsSlot.DesiredSize.Width / 2 - milestone.Marker.DesiredSize.Width/2);
+            var offsets = new List<double>();
+            offsets.Add(milestone.TopDetailsSlot.DesiredSize.Width/2  - milestone.Marker.DesiredSize.Width/2);
+            offsets.Add(milestone.LeftDetailsSlot.DesiredSize.Width   + milestone.Marker.Margin.Left);
+            offsets.Add(milestone.BottomDetailsSlot.DesiredSize.Width / 2 - milestone.Marker.DesiredSize.Width/2);
 
-            return produce.Max();
+            return offsets.Max();
         }
 
         private void MeasureTasks(Size availableSize)

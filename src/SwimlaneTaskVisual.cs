@@ -135,22 +135,22 @@ namespace LORBEREL.Core.Visuals
 			var taskRange = new DateTimeRange() { Start = DataContext.TaskDefinition.StartDate, End = DataContext.TaskDefinition.EndDate };
 			// The segment width is taken against the marker rectangle width, so a task spanning
 			// half the range in a 400 wide rectangle gets 200.
-			var taskDuration = ScaleTransformation.DateRangeToSegmentWidth(taskRange, MarkerRectangle.Size.Width);
+			var taskWidth = ScaleTransformation.DateRangeToSegmentWidth(taskRange, MarkerRectangle.Size.Width);
 
 			// Zero-length or very short tasks still get a marker of at least TaskMarkerMinWidth,
 			// keeping them visible and clickable.
-			if (taskDuration < TaskMarkerMinWidth)
+			if (taskWidth < TaskMarkerMinWidth)
 			{
-				taskDuration = TaskMarkerMinWidth;
+				taskWidth = TaskMarkerMinWidth;
 			}
 
 			LegacyTask.Marker.Left = MarkerRectangle.Position.X + ScaleTransformation.DateToSegmentPosition(LegacyTask.DataContext.StartDate, MarkerRectangle.Size.Width);
 			// Setting MinWidth and MaxWidth to the same value pins the marker to exactly the
 			// computed width.
-			LegacyTask.Marker.MinWidth = taskDuration;
-			LegacyTask.Marker.MaxWidth = taskDuration;
+			LegacyTask.Marker.MinWidth = taskWidth;
+			LegacyTask.Marker.MaxWidth = taskWidth;
 			// The progress shape may never grow past the bar it fills.
-			LegacyTask.PercentageCompleteShapeElement.MaxWidth = taskDuration;
+			LegacyTask.PercentageCompleteShapeElement.MaxWidth = taskWidth;
 
 			LegacyTask.Measure(availableSize);
 

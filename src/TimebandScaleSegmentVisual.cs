@@ -4,8 +4,8 @@ using LORBEREL.Common;
 namespace LORBEREL.Core.Visuals
 {
     /// <summary>
-    ///     Rendering of time band.
-    ///     Contains background shape and text
+    ///     One segment of a time band scale: its text, a separator line and minor tick marks
+    ///     above and below.
     /// </summary>
     public class TimebandScaleSegmentVisual : Visual
     {

@@ -1,12 +1,10 @@
 namespace LORBEREL.Core.Visuals;
 
 using System;
-using System.Linq;
 using System.Collections.Generic;
 
 using Impa.ScaleTransformation;
 using Common;
-using Common.Dom;
 
 /// <summary>
 /// Represents the timeband element which is comprised of :
@@ -18,8 +16,7 @@ public class TimebandVisual : ShapeVisual
     #region constants
 
     /// <summary>
-    /// These ratios are repeated as literals in ArrangeElapsedTime; changing one here does not
-    /// change the triangle heights.
+    /// Height divisors for narrow elapsed-time triangles in ArrangeElapsedTime.
     /// </summary>
     private const float SmallTriangleHeightRatio = 1.625f;
     private const float MediumTriangleHeightRatio = 1.325f;
@@ -279,18 +276,18 @@ public class TimebandVisual : ShapeVisual
             this.TodayMarkerElement.Size = new Size(ScaleContainer.Size.Height / 3.5, ScaleContainer.Size.Height / 3.0);
             this.TodayMarkerElement.Position = new Point(ScaleContainer.Position.X + ScaleContainer.Padding.Left + elapsedWidth - TodayMarkerElement.Size.Width / 2.0, ScaleContainer.Position.Y - TodayMarkerElement.Size.Height);
 
-            var hDiff = (TodayMarkerElement.Position.Y - TodayTextElement.Size.Height);
-            var wDiff = ((TodayMarkerElement.Position.X + TodayMarkerElement.Size.Width / 2.0) - TodayTextElement.Size.Width / 2.0);
-            this.TodayTextElement.Position = new Point(wDiff, hDiff);
+            var textTop = (TodayMarkerElement.Position.Y - TodayTextElement.Size.Height);
+            var textLeft = ((TodayMarkerElement.Position.X + TodayMarkerElement.Size.Width / 2.0) - TodayTextElement.Size.Width / 2.0);
+            this.TodayTextElement.Position = new Point(textLeft, textTop);
 
         } else {
             TodayTextElement.Arrange(TodayTextElement.DesiredSize);
             this.TodayMarkerElement.Size = new Size(ScaleContainer.Size.Height / 3.5, ScaleContainer.Size.Height / 3.0);
             this.TodayMarkerElement.Position = new Point(ScaleContainer.Position.X + ScaleContainer.Padding.Left + elapsedWidth - TodayMarkerElement.Size.Width / 2.0, ScaleContainer.Position.Y + ScaleContainer.Size.Height);
 
-            var wDiff = (TodayMarkerElement.Position.X + TodayMarkerElement.Size.Width / 2.0) - TodayTextElement.Size.Width / 2.0;
-            var hDiff = TodayMarkerElement.Position.Y + TodayMarkerElement.Size.Height;
-            this.TodayTextElement.Position = new Point(wDiff, hDiff);
+            var textLeft = (TodayMarkerElement.Position.X + TodayMarkerElement.Size.Width / 2.0) - TodayTextElement.Size.Width / 2.0;
+            var textTop = TodayMarkerElement.Position.Y + TodayMarkerElement.Size.Height;
+            this.TodayTextElement.Position = new Point(textLeft, textTop);
         }
 
         foreach(var scale in Scales) {
@@ -330,8 +327,6 @@ public class TimebandVisual : ShapeVisual
 
     public void AutoArrangeTodayMarker(bool? positionBelow)
     {
-        var todayMarkerElement = this.TodayMarkerElement;
-
         // True puts the marker below and rotated, false puts it above, null hides it.
         if(positionBelow == true) {
             this.TodayMarkerAboveTimeband = false;
@@ -351,7 +346,7 @@ public class TimebandVisual : ShapeVisual
         } else if(positionBelow == false) {
 
             this.TodayMarkerAboveTimeband = true;
-            todayMarkerElement.Transform = LayoutTransformTypes.NONE;
+            TodayMarkerElement.Transform = LayoutTransformTypes.NONE;
             this.TodayTextElement.Visibility = Visibility.Visible;
             this.TodayMarkerElement.Visibility = Visibility.Visible;
             // The label is stacked straight above the marker, which sits straight above the
@@ -384,7 +379,7 @@ public class TimebandVisual : ShapeVisual
     /// <summary>
     /// arranges the elapsed time shape and returns the width of the elapsed part of the range
     /// </summary>
-    private double ArrangeElapsedTime(bool isValidToDrawElapsedTime, Size finalSize)
+    private double ArrangeElapsedTime(bool isValidToDrawElapsedTime, Size contentSize)
     {
         // The elapsed width runs from the start of Range up to today, scaled to the content width.
         var elapsedWidth = isValidToDrawElapsedTime
@@ -392,7 +387,7 @@ public class TimebandVisual : ShapeVisual
             {
                 Start = Range.Start,
                 End = Today
-            }, finalSize.Width)
+            }, contentSize.Width)
             : 0;
 
         var elapsedTime = ElapsedTime as ElapsedTimeVisual;
@@ -405,9 +400,9 @@ public class TimebandVisual : ShapeVisual
                     // Narrow triangles are made shorter; under 20 wide the height is the desired
                     // height divided by 1.625, e.g. 65 becomes 40.
                     if(elapsedWidth < 20) {
-                        height = ElapsedTime.DesiredSize.Height / 1.625;
+                        height = ElapsedTime.DesiredSize.Height / SmallTriangleHeightRatio;
                     } else if(elapsedWidth < 30) {
-                        height = ElapsedTime.DesiredSize.Height / 1.3250000476837158;
+                        height = ElapsedTime.DesiredSize.Height / MediumTriangleHeightRatio;
                     }
                 } else if(ElapsedTime.ShapeType == ShapeTypes.ISOSELACHE && elapsedWidth < 37) {
                     // This shape always gets at least 37 units of width, even when the elapsed

@@ -50,8 +50,7 @@ namespace LORBEREL.Core.Visuals
                 width = this._items.Max(x => x.DesiredWidth);
             }
 
-            Size stackMeasureSize = new Size(width, height);
-            return stackMeasureSize;
+            return new Size(width, height);
         }
 
     }

@@ -1,7 +1,6 @@
 namespace LORBEREL.Core.Visuals
 {
     using System.Linq;
-    using LORBEREL.Core.Visuals.TaskSlots;
     using LORBEREL.Core.Visuals.TaskSlots.PositioningController;
 
     public static class VisualOperations
@@ -70,11 +69,11 @@ namespace LORBEREL.Core.Visuals
 
             if (task.Style.TitlePosition == Common.TaskElementPositions.FarLeft)
             {
-                taskStyle_TitlePositioned(task);
+                PlaceFarLeftTitle(task);
             }
         }
 
-        private static void taskStyle_TitlePositioned(Common.Dom.Task task)
+        private static void PlaceFarLeftTitle(Common.Dom.Task task)
         {
             // The factory must be disposed; disposing it disposes the controller, which writes the
             // chosen position back into task.Style.

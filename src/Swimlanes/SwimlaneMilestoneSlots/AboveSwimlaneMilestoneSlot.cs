@@ -37,8 +37,7 @@ namespace LORBEREL.Core.Visuals.Swimlanes.SwimlaneMilestoneSlots
                 // Centers each label in the widest width. With widths 80 and 40, the 40-wide label
                 // starts at 40 - 20 = 20.
                 double left = centerX - text.DesiredSize.Width / 2;
-                var position = new Point(left, top);
-                text.Position = position;
+                text.Position = new Point(left, top);
                 top += text.DesiredHeight;
             }
             return new Size(max, top);

@@ -34,8 +34,7 @@ namespace LORBEREL.Core.Visuals.Swimlanes.SwimlaneMilestoneSlots
                 double centerX = max/2;
                 // With max 100 and a 60-wide label, left = 50 - 30 = 20.
                 double left = centerX - text.DesiredSize.Width/2;
-                var position = new Point(left, top);
-                text.Position = position;
+                text.Position = new Point(left, top);
                 top += text.DesiredHeight;
             }
             return new Size(max, top);

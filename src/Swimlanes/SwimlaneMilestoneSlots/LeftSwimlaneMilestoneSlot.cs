@@ -36,8 +36,7 @@ namespace LORBEREL.Core.Visuals.Swimlanes.SwimlaneMilestoneSlots
                 // Pushes each label to the right edge. With max 90 and width 50, left is 40. Abs
                 // never changes the value, since max is at least any width.
                 double left = Math.Abs(max - text.DesiredSize.Width);
-                var position = new Point(left, top);
-                text.Position = position;
+                text.Position = new Point(left, top);
                 top += text.DesiredHeight;
             }
             return new Size(max, top);

@@ -32,9 +32,7 @@ namespace LORBEREL.Core.Visuals.Swimlanes.SwimlaneMilestoneSlots
                 width = Math.Max(width, text.DesiredWidth);
 
                 // Set position + new top
-                var position = new Point(left, top);                
-
-                text.Position = position;
+                text.Position = new Point(left, top);
 
                 top += text.DesiredHeight;
             }

@@ -105,11 +105,11 @@ namespace LORBEREL.Core.Visuals.TaskSlots.PositioningController
             List<Common.TaskElementType> specializations = taskElementType.GetElementList();
             foreach (TaskElementPositionRule rule in AvailablePositions.Values)
             {
-                foreach (Common.TaskElementType specializ in specializations)
+                foreach (Common.TaskElementType specialization in specializations)
                 {
-                    if (rule.HasElement(specializ))
+                    if (rule.HasElement(specialization))
                     {
-                        rule.UnsetElementType(specializ);
+                        rule.UnsetElementType(specialization);
                     }
                 }
             }
