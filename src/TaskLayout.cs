@@ -106,9 +106,7 @@ namespace LORBEREL.Core.Visuals
 			var layoutWidth = availableSize.Width;
 			var layoutHeight = verticalSpaceNeeded + topMargin + bottomMargin;
 			var topOffsetByMargins = topOffset * -1 + topMargin;
-			var leftOffset = markerLeft;
-
-			MoveElementsByOffset(leftOffset, topOffsetByMargins);
+			MoveElementsByOffset(markerLeft, topOffsetByMargins);
 
 			return new Size(layoutWidth, layoutHeight);
 		}
@@ -144,8 +142,8 @@ namespace LORBEREL.Core.Visuals
 		}
 
 		/// <summary>
-		/// Center goes before Below and Above because those two may call InitializeRight and read
-		/// Right's position.
+		/// Right goes before Above and Below because those two read Right's position (and may call
+		/// InitializeRight).
 		/// </summary>
 		public void Initialize()
 		{

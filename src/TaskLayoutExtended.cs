@@ -48,7 +48,7 @@ namespace LORBEREL.Core.Visuals
 
 			// The milestone panels are not in Visuals, so their extent is merged into the offsets
 			// here before the height is computed.
-			topOffset = alignTopMost(topOffset, ref bottomOffset);
+			topOffset = ExtendOffsetsByMilestonePanels(topOffset, ref bottomOffset);
 
 			var verticalSpaceNeeded = topOffset * -1 + bottomOffset;
 
@@ -58,9 +58,7 @@ namespace LORBEREL.Core.Visuals
 			var layoutWidth = availableSize.Width;
 			var layoutHeight = verticalSpaceNeeded + topMargin + bottomMargin;
 			var topOffsetByMargins = topOffset * -1 + topMargin;
-			var leftOffset = markerLeft;
-
-			MoveElementsByOffset(leftOffset, topOffsetByMargins);
+			MoveElementsByOffset(markerLeft, topOffsetByMargins);
 
 			return new Size(layoutWidth, layoutHeight);
 		}
@@ -69,7 +67,7 @@ namespace LORBEREL.Core.Visuals
 		/// Both panels must be non-null; only visible panels widen the bounds, and the top panel
 		/// must be a MilestoneOnTaskPanel.
 		/// </summary>
-		private double alignTopMost(double topOffset, ref double bottomOffset)
+		private double ExtendOffsetsByMilestonePanels(double topOffset, ref double bottomOffset)
 		{
 			if (TopRelatedMilestonePanel.Visibility == Visibility.Visible)
 			{

@@ -99,9 +99,9 @@ namespace LORBEREL.Core.Visuals
                     if (groupRows.Contains(taskGroupName) == false)
                     {
                         var groupTasks = _items.Where(item => item.DataContext.GroupName == taskGroupName);
-                        var y = CommonOffsetGroupTasks(groupTasks, finalSize, posX, currentY);
+                        var groupRowHeight = CommonOffsetGroupTasks(groupTasks, finalSize, posX, currentY);
                         groupRows.Add(taskGroupName);
-                        currentY += y;
+                        currentY += groupRowHeight;
                     }
                 }
                 else
@@ -120,25 +120,23 @@ namespace LORBEREL.Core.Visuals
         {
             var x = ScaleTransformation.DateToSegmentPosition(task.DataContext.StartDate,
                 MarkerRectangle.Size.Width);
-            var xx = MarkerRectangle.Position.X + x;
-            task.Marker.Left = xx;
+            task.Marker.Left = MarkerRectangle.Position.X + x;
             task.Arrange(task.DesiredSize);
         }
 
         private double CommonOffsetGroupTasks(IEnumerable<TaskVisual> groupTasks, Size finalSize, double leftOffset, double currentY)
         {
-            double returnY = 0;
+            double groupRowHeight = 0;
             // Materialised because the tasks are walked twice.
             var groupTasksToList = groupTasks as IList<TaskVisual> ?? groupTasks.ToList();
             double maxY = Double.MinValue;
             foreach (var task in groupTasksToList)
             {
-                var extendedTask = task;
-                ArrangeSingle(finalSize, extendedTask);
-                extendedTask.Position = new Point(leftOffset, currentY + extendedTask.Margin.Top);
+                ArrangeSingle(finalSize, task);
+                task.Position = new Point(leftOffset, currentY + task.Margin.Top);
                 // Lowest marker top in the group; each other task is moved down so all markers
                 // line up on it.
-                maxY = Math.Max(extendedTask.Marker.Position.Y, maxY);
+                maxY = Math.Max(task.Marker.Position.Y, maxY);
             }
 
             foreach (var task in groupTasksToList)
@@ -146,18 +144,18 @@ namespace LORBEREL.Core.Visuals
                 var height = task.Size.Height + task.Margin.Top + task.Margin.Bottom;
                 if (Math.Abs(task.Marker.Position.Y - maxY) > 0.000001)
                 {
-                    var delatY = maxY - task.Marker.Position.Y;
-                    task.Position = new Point(task.Position.X, task.Position.Y + delatY);
+                    var deltaY = maxY - task.Marker.Position.Y;
+                    task.Position = new Point(task.Position.X, task.Position.Y + deltaY);
                     // The shift adds to that task's height, and the row height is the largest such
                     // result.
-                    height += Math.Abs(delatY);
+                    height += Math.Abs(deltaY);
                 }
-                if (returnY < height)
+                if (groupRowHeight < height)
                 {
-                    returnY = height;
+                    groupRowHeight = height;
                 }
             }
-            return returnY;
+            return groupRowHeight;
         }
     }
 }

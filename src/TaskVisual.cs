@@ -7,10 +7,6 @@ using LORBEREL.Common.Dom.Styles;
 using LORBEREL.Common.Formatters.TaskDuration;
 using LORBEREL.Common.Utility;
 using LORBEREL.Core.BuildersV2;
-using Color = LORBEREL.Common.Dom.Color;
-using SolidColorBrush = LORBEREL.Common.Dom.SolidColorBrush;
-using Task = LORBEREL.Common.Dom.Task;
-using Thickness = LORBEREL.Common.Dom.Styles.Thickness;
 
 namespace LORBEREL.Core.Visuals
 {
@@ -159,8 +155,8 @@ namespace LORBEREL.Core.Visuals
 		#endregion
 
 		/// <summary>
-		/// Pins the marker to its styled minimum height before the first measure, so a height grown
-		/// for an earlier center slot does not carry over into this pass.
+		/// Caps the marker at its MinHeight before the first measure; a MinHeight grown for an
+		/// earlier center slot stays.
 		/// </summary>
 		protected override Size MeasureOverride(Size availableSize)
 		{
@@ -194,11 +190,11 @@ namespace LORBEREL.Core.Visuals
 
 			// The marker grows to the center slot's height, so text inside the bar is never
 			// clipped vertically. This runs after the moves, so it uses the final center contents.
-			double cHeight = CenterSlot.DesiredSize.Height;
-			if (Marker.DesiredSize.Height < cHeight)
+			double centerSlotHeight = CenterSlot.DesiredSize.Height;
+			if (Marker.DesiredSize.Height < centerSlotHeight)
 			{
-				Marker.MinHeight = cHeight;
-				Marker.MaxHeight = cHeight;
+				Marker.MinHeight = centerSlotHeight;
+				Marker.MaxHeight = centerSlotHeight;
 				Marker.Measure(availableSize);
 			}
 
@@ -281,45 +277,43 @@ namespace LORBEREL.Core.Visuals
 				// changes the center slot while the loop is still running.
 				foreach (TaskTextElement element in slot.GetTaskElements().Where(e => e.Visual.DesiredSize.Width > taskMarkerWidth).ToList())
 				{
-					TaskTextElement slotElement = element;
-
-					if (slotElement.Type == TaskElementType.PercentageCompleted)
+					if (element.Type == TaskElementType.PercentageCompleted)
 					{
 						// remove "%"
-                        if (slotElement.Visual.Text.EndsWith("%"))
+                        if (element.Visual.Text.EndsWith("%"))
                         {
                             // Replace removes every "%" sign, not only the trailing one. The
                             // element is measured again so its width reflects the shorter text.
-                            slotElement.Visual.Text = slotElement.Visual.Text.Replace("%", "");
-                            slotElement.Measure(new Size(slotElement.Visual.DesiredSize.Width, slotElement.DesiredSize.Height));
+                            element.Visual.Text = element.Visual.Text.Replace("%", "");
+                            element.Measure(new Size(element.Visual.DesiredSize.Width, element.DesiredSize.Height));
 
-                            if (slotElement.Visual.DesiredSize.Width <= taskMarkerWidth)
+                            if (element.Visual.DesiredSize.Width <= taskMarkerWidth)
                             {
                                 continue;
                             }
                             else
                             {
-                                slotElement.Visual.Text += "%";
-                                slotElement.Measure(new Size(slotElement.Visual.DesiredSize.Width, slotElement.DesiredSize.Height));
+                                element.Visual.Text += "%";
+                                element.Measure(new Size(element.Visual.DesiredSize.Width, element.DesiredSize.Height));
                             }
                         }
 					}
 
 					// If no other slot is free, the same Center position comes back and the
 					// element stays where it is, even though it is too wide.
-					TaskElementPositions newPosition = TextSlotManager.GetFirstFreePositionForElementTypeExcluding(slotElement.Type, TaskElementPositions.Center);
+					TaskElementPositions newPosition = TextSlotManager.GetFirstFreePositionForElementTypeExcluding(element.Type, TaskElementPositions.Center);
 
 					if (newPosition != TaskElementPositions.Center)
 					{
-						TextSlotManager.SetElementPosition(slotElement.Type, newPosition, slotElement.Visual);
+						TextSlotManager.SetElementPosition(element.Type, newPosition, element.Visual);
 						// A moved label no longer sits on the bar, so it is excluded from the
 						// contrast foreground that SmartForeground applies to center text.
-						slotElement.Visual.DataContext.SmartForegroundIsActive = false;
+						element.Visual.DataContext.SmartForegroundIsActive = false;
 
 						isElementMoved = true;
 					}
 
-					switch (slotElement.Type)
+					switch (element.Type)
 					{
 						case TaskElementType.Title:
 						case TaskElementType.StartDate:
@@ -330,7 +324,7 @@ namespace LORBEREL.Core.Visuals
 
 							// Alignment follows the position the element ends up in, including
 							// Center when no other slot was free.
-							slotElement.Visual.HorizontalContentAlignment = HorizontalTextAlignmentRules.GetHorizontalAlignment(newPosition);
+							element.Visual.HorizontalContentAlignment = HorizontalTextAlignmentRules.GetHorizontalAlignment(newPosition);
 							break;
 					}
 				}
@@ -389,7 +383,7 @@ namespace LORBEREL.Core.Visuals
 				slot.Arrange(slot.DesiredSize);
 			}
 
-			Size newSize = _taskLayout.Arrange(Marker.Left, finalSize);
+			_taskLayout.Arrange(Marker.Left, finalSize);
 
 			//post-arrange
 			PerformPostArrange();
@@ -453,7 +447,7 @@ namespace LORBEREL.Core.Visuals
 		{
 			// The fill shape starts at the marker's origin, so it grows from the left edge of the
 			// bar.
-			PercentageCompleteShapeElement.Position = new Point(this.Marker.Position.X, this.Marker.Position.Y);
+			PercentageCompleteShapeElement.Position = this.Marker.Position;
 
 			//align pct text with right side of shape if position is set to Center
 			TaskTextElement element = CenterSlot.GetTaskElements().FirstOrDefault(m => m.Type == TaskElementType.PercentageCompleted);
@@ -523,8 +517,8 @@ namespace LORBEREL.Core.Visuals
 				var cenElements = taskVisual.CenterSlot.GetTaskElements();
 
 				// Every center element is centered horizontally on the bar, and this happens
-				// before any move. MoveCenterElementsIfWiderThanMarker resets alignment later for
-				// the ones it moves.
+				// before any move. MoveCenterElementsIfWiderThanMarker later sets the content
+				// alignment of the over-wide ones.
 				cenElements.ForEach(element => element.Visual.HorizontalAlignment = HorizontalAlignment.Center);
 
 				// PercentageCompleteText is collapsed if other elements are displayed in Center position
@@ -685,14 +679,13 @@ namespace LORBEREL.Core.Visuals
 			private void BuildDateVisualsAndSetDataContext(Task visualData, TaskVisual taskVisual, BuilderParameters builderParameters)
 			{
 
-				TaskTextSlotManager slot = new TaskTextSlotManager();
+				TaskTextSlotManager slotManager = new TaskTextSlotManager();
 
 				TextVisual titleVisual = BuildTitleTextVisual(visualData);
 				taskVisual.m_Title = titleVisual;
-				TextStyle titleStyle = visualData.Style.TitleStyle;
-				SetCustomWidth(titleStyle, titleVisual);
+				SetCustomWidth(visualData.Style.TitleStyle, titleVisual);
 				PopulateTextVisualStyleAndDataContext(builderParameters, titleVisual, visualData.Style.TitleStyle);
-				slot.SetElementPosition(TaskElementType.Title, visualData.Style.TitlePosition, titleVisual);
+				slotManager.SetElementPosition(TaskElementType.Title, visualData.Style.TitlePosition, titleVisual);
 
 				//Duration visual
 				BaseDurationFormatter durationFormatter = builderParameters.DurationFormatterManager.GetFormatter(visualData.Style.DurationFormat);
@@ -700,7 +693,7 @@ namespace LORBEREL.Core.Visuals
 				TextVisual durationVisual = BuildDurationTextVisual(visualData, durationFormatter);
 				taskVisual.m_DurationText = durationVisual;
 				PopulateTextVisualStyleAndDataContext(builderParameters, durationVisual, visualData.Style.DurationStyle);
-				slot.SetElementPosition(TaskElementType.Duration, visualData.Style.DurationPosition, durationVisual);
+				slotManager.SetElementPosition(TaskElementType.Duration, visualData.Style.DurationPosition, durationVisual);
 
 				// Percentage Completed
 				TextVisual percentVisual = BuildPercentageCompletedVisual(visualData);
@@ -709,7 +702,7 @@ namespace LORBEREL.Core.Visuals
 				// The label background uses the percent color at full opacity, while the fill
 				// shape uses the configured shape opacity.
 				percentVisual.Background = new SolidColorBrush(GetPctNumberColor(visualData));
-				slot.SetElementPosition(TaskElementType.PercentageCompleted, visualData.Style.PercentageCompletedPosition, percentVisual);
+				slotManager.SetElementPosition(TaskElementType.PercentageCompleted, visualData.Style.PercentageCompletedPosition, percentVisual);
 
 				// Date visual
 				TaskDatesFormatter taskDatesFormatter = new TaskDatesFormatter();
@@ -725,7 +718,7 @@ namespace LORBEREL.Core.Visuals
 					dateJoinedVisual.Name = VisualsIdGenerator.GenerateUniqueId(visualData.Id, VisualTimelineElementType.Task, VisualTaskElementPart.Marker);
 					PopulateTextVisualStyleAndDataContext(builderParameters, dateJoinedVisual, visualData.Style.DateStyle);
 					dateJoinedVisual.Visibility = GetDateTextVisibilityForPosition(visualData.Style.StartDatePosition);
-					slot.SetElementPosition(TaskElementType.JoinedDate, visualData.Style.StartDatePosition, dateJoinedVisual);
+					slotManager.SetElementPosition(TaskElementType.JoinedDate, visualData.Style.StartDatePosition, dateJoinedVisual);
 					dateJoinedVisual.HorizontalContentAlignment = visualData.Style.DateStyle.HorizontalAlignment;
 
 					SetCustomWidth(visualData.Style.DateStyle, dateJoinedVisual);
@@ -739,7 +732,7 @@ namespace LORBEREL.Core.Visuals
 					taskVisual.m_StartDateText = startDateVisual;
 					PopulateTextVisualStyleAndDataContext(builderParameters, startDateVisual, visualData.Style.DateStyle);
 					startDateVisual.Visibility = GetDateTextVisibilityForPosition(visualData.Style.StartDatePosition);
-					slot.SetElementPosition(TaskElementType.StartDate, visualData.Style.StartDatePosition, startDateVisual);
+					slotManager.SetElementPosition(TaskElementType.StartDate, visualData.Style.StartDatePosition, startDateVisual);
 
 					SetCustomWidth(visualData.Style.DateStyle, startDateVisual);
 
@@ -749,25 +742,25 @@ namespace LORBEREL.Core.Visuals
 					taskVisual.m_EndDateText = endDateVisual;
 					PopulateTextVisualStyleAndDataContext(builderParameters, endDateVisual, visualData.Style.DateStyle);
 					endDateVisual.Visibility = GetDateTextVisibilityForPosition(visualData.Style.EndDatePosition);
-					slot.SetElementPosition(TaskElementType.EndDate, visualData.Style.EndDatePosition, endDateVisual);
+					slotManager.SetElementPosition(TaskElementType.EndDate, visualData.Style.EndDatePosition, endDateVisual);
 
 					SetCustomWidth(visualData.Style.DateStyle, endDateVisual);
 				}
 
 				// Add elements to the task visual
-				foreach (TaskTextSlot taskSlot in slot)
+				foreach (TaskTextSlot taskSlot in slotManager)
 				{
 					taskVisual.AddTaskVisualChild(taskSlot);
 				}
 
-				taskVisual.TextSlotManager = slot;
+				taskVisual.TextSlotManager = slotManager;
 			}
 
-			private static TextVisual BuildTextVisual(string markerText, TaskStyle style)
+			private static TextVisual BuildTextVisual(string text, TaskStyle style)
 			{
 				TextVisual textVisual = new TextVisual()
 				{
-					Text = markerText,
+					Text = text,
 					Margin = style.DateStyle.Margin,
 					Padding = style.DateStyle.Padding,
 					Background = new SolidColorBrush(style.DateStyle.Background),
@@ -819,11 +812,11 @@ namespace LORBEREL.Core.Visuals
 
 			private TextVisual BuildDurationTextVisual(Task visualData, BaseDurationFormatter durationFormatter)
 			{
-				var markerText = durationFormatter.GetFormattedString(visualData.StartDate, visualData.EndDate);
+				var durationText = durationFormatter.GetFormattedString(visualData.StartDate, visualData.EndDate);
 
 				TextVisual durationTextVisual = new TextVisual()
 				{
-					Text = markerText,
+					Text = durationText,
 					Visibility = GetDateTextVisibilityForPosition(visualData.Style.DurationPosition),
 					Margin = visualData.Style.DurationStyle.Margin,
 					Padding = visualData.Style.DurationStyle.Padding,
@@ -835,11 +828,11 @@ namespace LORBEREL.Core.Visuals
 
 			private TextVisual BuildPercentageCompletedVisual(Task visualData)
 			{
-				var markerText = GetPercentCompletedText(visualData);
+				var percentText = GetPercentCompletedText(visualData);
 
 				TextVisual percentTextVisual = new TextVisual()
 				{
-					Text = markerText,
+					Text = percentText,
 					Background = new SolidColorBrush(GetPctNumberColor(visualData)),
 					Visibility = GetPctVisibilityForPosition(visualData.Style.PercentageCompletedPosition, visualData.PercentageComplete),
 					Margin = visualData.Style.PercentageCompleteStyle.Margin,
@@ -859,7 +852,7 @@ namespace LORBEREL.Core.Visuals
 					Background = new SolidColorBrush(GetPctColor(visualData)),
 					Padding = visualData.Style.Shape.AsTaskShapeType().GetShapePadding(),
 					ThreeDEffect = ThreeDEffects.None,
-					Visibility = GetPctVisibilityForPosition2(visualData.Style.PercentageCompletedPosition, visualData.PercentageComplete),
+					Visibility = GetPctShapeVisibilityForPosition(visualData.Style.PercentageCompletedPosition, visualData.PercentageComplete),
 					Name = VisualsIdGenerator.GenerateUniqueId(visualData.Id, VisualTimelineElementType.Task, VisualTaskElementPart.PctShape)
 				};
 
@@ -877,7 +870,7 @@ namespace LORBEREL.Core.Visuals
 			/// The fill shape is shown only when percent is in the Center position and a value
 			/// exists. In every other position only the text may appear.
 			/// </summary>
-			private Visibility GetPctVisibilityForPosition2(TaskElementPositions position, double? value)
+			private Visibility GetPctShapeVisibilityForPosition(TaskElementPositions position, double? value)
 			{
 				Visibility visibility = Visibility.Hidden;
 
@@ -921,7 +914,7 @@ namespace LORBEREL.Core.Visuals
 				// Black is the default when no percent background is set. The opacity setter's
 				// result is not used, so the color is returned either way.
 				Color pctBackgroundColor = (visualData.Style.PercentageCompleteStyle.Background ?? LORBEREL.Common.Dom.Brushes.Black).Color;
-				bool setOpacityIsSuccessful = pctBackgroundColor.SetOpacity(visualData.Style.PercentageCompleteShapeOpacity);
+				pctBackgroundColor.SetOpacity(visualData.Style.PercentageCompleteShapeOpacity);
 				return pctBackgroundColor;
 			}
 
@@ -930,7 +923,7 @@ namespace LORBEREL.Core.Visuals
 				// Builds a new color from the background color, then sets it to full opacity (100)
 				// for the number label.
 				Color pctBackgroundColor = new Color((visualData.Style.PercentageCompleteStyle.Background ?? LORBEREL.Common.Dom.Brushes.Black).Color);
-				bool setOpacityIsSuccessful = pctBackgroundColor.SetOpacity(100);
+				pctBackgroundColor.SetOpacity(100);
 				return pctBackgroundColor;
 			}
 			#endregion

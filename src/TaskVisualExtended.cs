@@ -1,6 +1,5 @@
 using System.Linq;
 using LORBEREL.Common;
-using LORBEREL.Common.Dom;
 
 namespace LORBEREL.Core.Visuals
 {
@@ -106,14 +105,14 @@ namespace LORBEREL.Core.Visuals
 
         private void ArrangeBottomMarker()
         {
-            var milestoneRect = new Size(MarkerRectangle.Size.Width, BottomRelatedMilestonesPanel.DesiredSize.Height);
+            var panelSize = new Size(MarkerRectangle.Size.Width, BottomRelatedMilestonesPanel.DesiredSize.Height);
             BottomRelatedMilestonesPanel.TaskHeight = Marker.DesiredHeight;
             // Top milestones styled to also appear at the bottom are handed to the bottom panel,
             // so it has to be arranged after the top panel's items are known.
             BottomRelatedMilestonesPanel.AdditionalItems = TopRelatedMilestonesPanel.Items
                 .Where(x => x.DataContext.Style.PositionOnTask == MilestoneOnTaskPosition.BottomAndTopMilestoneIsGoingtThere)
                 .ToList();
-            BottomRelatedMilestonesPanel.Arrange(milestoneRect);
+            BottomRelatedMilestonesPanel.Arrange(panelSize);
             // The bottom panel starts at the vertical centre of the marker.
             BottomRelatedMilestonesPanel.Position = new Point(MarkerRectangle.Position.X,
                 Marker.Position.Y + Marker.DesiredHeight / 2);
@@ -121,9 +120,9 @@ namespace LORBEREL.Core.Visuals
 
         private void ArrangeTopMarker()
         {
-            var milestoneRect = new Size(MarkerRectangle.Size.Width, TopRelatedMilestonesPanel.DesiredSize.Height);
+            var panelSize = new Size(MarkerRectangle.Size.Width, TopRelatedMilestonesPanel.DesiredSize.Height);
             TopRelatedMilestonesPanel.TaskHeight = Marker.DesiredHeight;
-            TopRelatedMilestonesPanel.Arrange(milestoneRect);
+            TopRelatedMilestonesPanel.Arrange(panelSize);
             // The top panel ends at the marker's vertical centre, so its bottom edge meets where
             // the bottom panel begins.
             TopRelatedMilestonesPanel.Position = new Point(MarkerRectangle.Position.X,
@@ -146,8 +145,8 @@ namespace LORBEREL.Core.Visuals
             };
             _taskLayout.Initialize();
 
-            var svc = _taskLayout.Arrange(0, availableSize);
-            return new Size(availableSize.Width, svc.Height);
+            var layoutSize = _taskLayout.Arrange(0, availableSize);
+            return new Size(availableSize.Width, layoutSize.Height);
         }
     }
 }

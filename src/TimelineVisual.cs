@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LORBEREL.Common;
 using LORBEREL.Common.Dom;
-using LORBEREL.Core.Impa.ScaleTransformation;
 using LORBEREL.Core.Visuals.Connectors;
-using Size = LORBEREL.Common.Size;
 using Thickness = LORBEREL.Common.Dom.Styles.Thickness;
 
 #endregion
@@ -148,8 +146,7 @@ namespace LORBEREL.Core.Visuals
             // start (used to be that way, and only for the multi project best fit we need it like that)
             var offSetContainerLeft = Timeband.CalculateTextVisualWidth(Timeband.LeftEndCaps) + Timeband.ScaleContainer.Margin.Left + Timeband.ScaleContainer.Padding.Left;
             EarlyAdjustSwimlanesHeaderWidth(offSetContainerLeft);
-            var desiredSize = Timeband.ScaleContainer.DesiredSize;
-            var scaleContainerSizeMinusPadding = new Size(desiredSize.Width - Timeband.ScaleContainer.Padding.Left - Timeband.ScaleContainer.Padding.Right, availableSize.Height);
+            var scaleContainerSizeMinusPadding = new Size(Timeband.ScaleContainer.DesiredSize.Width - Timeband.ScaleContainer.Padding.Left - Timeband.ScaleContainer.Padding.Right, availableSize.Height);
             var markerRectangle = new Rectangle(new Point(offSetContainerLeft, 0), scaleContainerSizeMinusPadding);
             // All panels share one marker rectangle, so a date maps to the same x in each of them.
             Timeband.MarkerRectangle = markerRectangle;
@@ -175,10 +172,9 @@ namespace LORBEREL.Core.Visuals
 
             if (ElapsedTimeGradient != null)
             {
-                var elapsedTimeSize = Timeband.ElapsedTime.DesiredSize;
                 // The gradient takes the elapsed width from the timeband and the timeband's own
                 // height at measure time. The real height is set in AdjustElapsedTimeGradient.
-                ElapsedTimeGradient.Measure(new Size(elapsedTimeSize.Width, Timeband.DesiredSize.Height));
+                ElapsedTimeGradient.Measure(new Size(Timeband.ElapsedTime.DesiredSize.Width, Timeband.DesiredSize.Height));
             }
 
             return base.MeasureOverride(availableSize);
@@ -371,8 +367,7 @@ namespace LORBEREL.Core.Visuals
         {
             // Swimlanes are arranged at their desired size and placed at x 0, unlike the task
             // panels, which are aligned to the scale.
-            var swimlaneSize = BottomSwimlanesPanel.DesiredSize;
-            BottomSwimlanesPanel.Arrange(swimlaneSize);
+            BottomSwimlanesPanel.Arrange(BottomSwimlanesPanel.DesiredSize);
             var yPosition = BottomSwimlanesPanelYPosition();
             if (BottomSwimlanesPanel.Visibility != Visibility.Collapsed)
             {
@@ -404,8 +399,7 @@ namespace LORBEREL.Core.Visuals
         /// <param name="finalSize"></param>
         private void ArrangeSwimlanePanelsTop(Size finalSize)
         {
-            var swimlaneSize = TopSwimlanesPanel.DesiredSize;
-            TopSwimlanesPanel.Arrange(swimlaneSize);
+            TopSwimlanesPanel.Arrange(TopSwimlanesPanel.DesiredSize);
             // The top swimlanes are stacked upward: their bottom edge sits at the start y minus
             // their height.
             var yPosition = TopSwimlanesPanelYPosition() - TopSwimlanesPanel.Size.Height;
@@ -445,8 +439,7 @@ namespace LORBEREL.Core.Visuals
             TopGridlinesPanel.MaxWidth = gridlinesSize.Width;
             TopGridlinesPanel.MaxHeight = gridlinesSize.Height;
             TopGridlinesPanel.Arrange(gridlinesSize);
-            var topPos = TopSwimlanesPanel.Position.Y;
-            TopGridlinesPanel.Position = new Point(Timeband.ScaleContainer.Position.X + Timeband.ScaleContainer.Padding.Left, topPos);
+            TopGridlinesPanel.Position = new Point(Timeband.ScaleContainer.Position.X + Timeband.ScaleContainer.Padding.Left, TopSwimlanesPanel.Position.Y);
         }
 
         private void ArrangeGridlinesPanelBottom(Size finalSize)
@@ -465,7 +458,7 @@ namespace LORBEREL.Core.Visuals
         /// </summary>
         private double TimelineCanvasYPosition()
         {
-            var top = TimelineCanvasXYPositionThroughMilestones();
+            var top = ScaleContainerOrTodayTextTopYPosition();
             if (TopMilestonePanel.Visibility != Visibility.Collapsed)
             {
                 var topMilestonePanelTop = TopMilestonePanel.Position.Y - TopMilestonePanel.Margin.Top;
@@ -475,7 +468,7 @@ namespace LORBEREL.Core.Visuals
             return top;
         }
 
-        private double TimelineCanvasXYPositionThroughMilestones()
+        private double ScaleContainerOrTodayTextTopYPosition()
         {
             if (Timeband.TodayMarkerAboveTimeband && Timeband.TodayMarkerElement.Visibility != Visibility.Collapsed)
             {
@@ -488,8 +481,7 @@ namespace LORBEREL.Core.Visuals
         private void ArrangeBottomMilestonePanel()
         {
             var availableWidth = ScaleWidthMinusPaddings;
-            var desiredSize = BottomMilestonePanel.DesiredSize;
-            var childSize = new Size(availableWidth, desiredSize.Height);
+            var childSize = new Size(availableWidth, BottomMilestonePanel.DesiredSize.Height);
             BottomMilestonePanel.Arrange(childSize);
 
             // The panel is placed just below the scale: its bottom, then the scale's bottom margin
@@ -503,8 +495,7 @@ namespace LORBEREL.Core.Visuals
         {
             //Arrange the milestone panel to the top so it is above the markers
             var availableWidth = ScaleWidthMinusPaddings;
-            var desiredSize = TopMilestonePanel.DesiredSize;
-            var childSize = new Size(availableWidth, desiredSize.Height);
+            var childSize = new Size(availableWidth, TopMilestonePanel.DesiredSize.Height);
             TopMilestonePanel.Arrange(childSize);
             // The panel is stacked upward from the scale top, past both margins and its own
             // height.
@@ -520,8 +511,7 @@ namespace LORBEREL.Core.Visuals
         {
             get
             {
-                var size = Timeband.ScaleContainer.Size;
-                return size.Width - Timeband.ScaleContainer.Padding.Left - Timeband.ScaleContainer.Padding.Right;
+                return Timeband.ScaleContainer.Size.Width - Timeband.ScaleContainer.Padding.Left - Timeband.ScaleContainer.Padding.Right;
             }
         }
 
@@ -543,7 +533,7 @@ namespace LORBEREL.Core.Visuals
                 return;
             }
 
-            bool? aboveBelowMarker = null;
+            bool? positionBelow = null;
             Thickness todayMarkerThickness, todayTextThickness;
 
             // Boundaries are computed for the below placement first; the above boundaries are only
@@ -552,7 +542,7 @@ namespace LORBEREL.Core.Visuals
 
             if (!AreMilestonesOverlappingTodayMarker(todayMarkerThickness, todayTextThickness, BottomMilestonePanel))
             {
-                aboveBelowMarker = true;
+                positionBelow = true;
             }
             else
             {
@@ -560,11 +550,11 @@ namespace LORBEREL.Core.Visuals
 
                 if (!AreMilestonesOverlappingTodayMarker(todayMarkerThickness, todayTextThickness, TopMilestonePanel))
                 {
-                    aboveBelowMarker = false;
+                    positionBelow = false;
                 }
             }
 
-            Timeband.AutoArrangeTodayMarker(aboveBelowMarker);
+            Timeband.AutoArrangeTodayMarker(positionBelow);
         }
 
         /// <summary>
@@ -624,7 +614,7 @@ namespace LORBEREL.Core.Visuals
                 var markerBottom = (int)(milestoneVisual.Marker.Position.Y + milestoneVisual.Marker.Size.Height);
                 var thicknessMarker = new Thickness(markerLeft, markerTop, markerRight, markerBottom);
 
-                if (DoesRectangleOverlapMarker(todayMarkerThickness, thicknessMarker) || DoesRectangleOverlapMarker(todayTextThickness, thicknessMarker))
+                if (DoBoxesOverlap(todayMarkerThickness, thicknessMarker) || DoBoxesOverlap(todayTextThickness, thicknessMarker))
                 {
                     return true;
                 }
@@ -635,7 +625,7 @@ namespace LORBEREL.Core.Visuals
                 var titleBottom = (int)(milestoneVisual.Details.TitleTextElement.Position.Y + milestoneVisual.Details.TitleTextElement.Size.Height);
                 var thicknessText = new Thickness(titleLeft, titleTop, titleRight, titleBottom);
 
-                if (DoesRectangleOverlapMarker(todayMarkerThickness, thicknessText) || DoesRectangleOverlapMarker(todayTextThickness, thicknessText))
+                if (DoBoxesOverlap(todayMarkerThickness, thicknessText) || DoBoxesOverlap(todayTextThickness, thicknessText))
                 {
                     return true;
                 }
@@ -646,7 +636,7 @@ namespace LORBEREL.Core.Visuals
                 var dateBottom = (int)(milestoneVisual.Details.DateTextElement.Position.Y + milestoneVisual.Details.DateTextElement.Size.Height);
                 var thicknessDate = new Thickness(dateLeft, dateTop, dateRight, dateBottom);
 
-                if (DoesRectangleOverlapMarker(todayMarkerThickness, thicknessDate) || DoesRectangleOverlapMarker(todayTextThickness, thicknessDate))
+                if (DoBoxesOverlap(todayMarkerThickness, thicknessDate) || DoBoxesOverlap(todayTextThickness, thicknessDate))
                 {
                     return true;
                 }
@@ -659,12 +649,12 @@ namespace LORBEREL.Core.Visuals
         /// Strict comparisons mean boxes that only share an edge do not overlap. Boxes with right
         /// 50 and left 50 count as apart, while right 51 and left 50 overlap.
         /// </summary>
-        private bool DoesRectangleOverlapMarker(Thickness thicknessMarker, Thickness thicknessText)
+        private bool DoBoxesOverlap(Thickness box1, Thickness box2)
         {
-            if (thicknessMarker.Right > thicknessText.Left &&
-                thicknessMarker.Left < thicknessText.Right &&
-                thicknessMarker.Bottom > thicknessText.Top &&
-                thicknessMarker.Top < thicknessText.Bottom)
+            if (box1.Right > box2.Left &&
+                box1.Left < box2.Right &&
+                box1.Bottom > box2.Top &&
+                box1.Top < box2.Bottom)
             {
                 return true;
             }
@@ -740,8 +730,7 @@ namespace LORBEREL.Core.Visuals
             var scaleTransformation = TopSwimlanesPanel.ScaleTransformation;
             var leftPosition = translationRectangle.Position.X + scaleTransformation.DateToSegmentPosition(milestoneVisual.DataContext.Date, translationRectangle.Size.Width);
             double x;
-            var position = milestoneVisual.Position;
-            var y = position.Y;
+            var y = milestoneVisual.Position.Y;
 
             // Right flags and void milestones start at the date, left flags end at it, and others
             // are centered on it. For example, a rectangle x of 40, a segment position of 100 and
@@ -822,13 +811,13 @@ namespace LORBEREL.Core.Visuals
 
         public SwimlaneTaskVisual GetSwimlaneTaskVisualById(Guid id)
         {
-            var swimlaneTaskAboveTimeband = GetSwimlaneTaskAboveTimeband(id);
-            if (swimlaneTaskAboveTimeband == null)
+            var swimlaneTask = GetSwimlaneTaskAboveTimeband(id);
+            if (swimlaneTask == null)
             {
-                swimlaneTaskAboveTimeband = GetSwimlaneTaskBelowTimeband(id);
+                swimlaneTask = GetSwimlaneTaskBelowTimeband(id);
             }
 
-            return swimlaneTaskAboveTimeband;
+            return swimlaneTask;
         }
 
         private SwimlaneTaskVisual GetSwimlaneTaskAboveTimeband(Guid id)
@@ -876,8 +865,8 @@ namespace LORBEREL.Core.Visuals
             HandleCollisionsWithExistingConnectors(_connectorLayoutParameters.MaxDistanceToCompressTwoConnectors);
             var topConnectors = TopConnectorsPanel.Items.ToList();
             var bottomConnectors = BottomConnectorsPanel.Items.ToList();
-            RemoveVerySmallSegmentsInMainLinesToAvoidArrowTooSharp(topConnectors, _connectorLayoutParameters.MaxDistanceToCompressTwoConnectors);
-            RemoveVerySmallSegmentsInMainLinesToAvoidArrowTooSharp(bottomConnectors, _connectorLayoutParameters.MaxDistanceToCompressTwoConnectors);
+            ApplyMilestoneWeightToConnectorsAtSimilarX(topConnectors, _connectorLayoutParameters.MaxDistanceToCompressTwoConnectors);
+            ApplyMilestoneWeightToConnectorsAtSimilarX(bottomConnectors, _connectorLayoutParameters.MaxDistanceToCompressTwoConnectors);
             RemoveSmallSegmentsProducedByClippingConnectorsWithTimeband(topConnectors, _connectorLayoutParameters.MinConnectorSegmentLength);
             RemoveSmallSegmentsProducedByClippingConnectorsWithTimeband(bottomConnectors, _connectorLayoutParameters.MinConnectorSegmentLength);
 
@@ -1010,8 +999,8 @@ namespace LORBEREL.Core.Visuals
             // drawn.
             if (Timeband.TodayMarkerAboveTimeband)
             {
-                HandleCowsDefence(milestoneConnectors);
-                HandleCowsDefence(timebandConnectors);
+                ClipConnectorsAroundToday(milestoneConnectors);
+                ClipConnectorsAroundToday(timebandConnectors);
             }
 
             TopConnectorsPanel.AddConnectors(milestoneConnectors);
@@ -1029,8 +1018,8 @@ namespace LORBEREL.Core.Visuals
 
             if (!Timeband.TodayMarkerAboveTimeband)
             {
-                HandleCowsDefence(milestoneConnectors);
-                HandleCowsDefence(timebandConnectors);
+                ClipConnectorsAroundToday(milestoneConnectors);
+                ClipConnectorsAroundToday(timebandConnectors);
             }
 
             BottomConnectorsPanel.AddConnectors(milestoneConnectors);
@@ -1048,7 +1037,7 @@ namespace LORBEREL.Core.Visuals
         /// <param name="margin">
         /// Defines how much separated in x need to be the connectors to avoid merge.
         /// </param>
-        private void RemoveVerySmallSegmentsInMainLinesToAvoidArrowTooSharp(List<ConnectorVisual> connectorVisuals, double margin)
+        private void ApplyMilestoneWeightToConnectorsAtSimilarX(List<ConnectorVisual> connectorVisuals, double margin)
         {
             // Reference x values come only from non-flag connectors not already drawn at milestone
             // weight. Every non-flag connector within the margin of one of these values is then
@@ -1072,15 +1061,15 @@ namespace LORBEREL.Core.Visuals
         /// The connectors to be processed based on their position on the
         /// timelines.
         /// </param>
-        /// <param name="margin">
+        /// <param name="minSegmentLength">
         /// The minimal length of a segment that is kept.
         /// </param>
         private void RemoveSmallSegmentsProducedByClippingConnectorsWithTimeband(
-            List<ConnectorVisual> connectorVisuals, double margin)
+            List<ConnectorVisual> connectorVisuals, double minSegmentLength)
         {
-            // Segments strictly shorter than the margin are dropped. One exactly equal to it is
-            // kept.
-            Predicate<Segment> predicate = x => x.Length < margin;
+            // Segments strictly shorter than the minimal length are dropped. One exactly equal to
+            // it is kept.
+            Predicate<Segment> predicate = x => x.Length < minSegmentLength;
 
             foreach (var connectorVisual in connectorVisuals)
             {
@@ -1105,7 +1094,7 @@ namespace LORBEREL.Core.Visuals
 
             if (Timeband.TodayMarkerAboveTimeband)
             {
-                HandleCowsDefence(milestoneConnectors);
+                ClipConnectorsAroundToday(milestoneConnectors);
             }
 
             TopConnectorsPanel.AddConnectors(milestoneConnectors);
@@ -1122,7 +1111,7 @@ namespace LORBEREL.Core.Visuals
 
             if (!Timeband.TodayMarkerAboveTimeband)
             {
-                HandleCowsDefence(milestoneConnectors);
+                ClipConnectorsAroundToday(milestoneConnectors);
             }
 
             BottomConnectorsPanel.AddConnectors(milestoneConnectors);
@@ -1132,7 +1121,7 @@ namespace LORBEREL.Core.Visuals
         /// Clips the connectors where they cross the today text and the today marker.
         /// </summary>
         /// <param name="connectors"></param>
-        private void HandleCowsDefence(List<ConnectorVisual> connectors)
+        private void ClipConnectorsAroundToday(List<ConnectorVisual> connectors)
         {
             if (Timeband.TodayTextElement.Visibility == Visibility.Visible)
             {
