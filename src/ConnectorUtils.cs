@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using LORBEREL.Common;
 using LORBEREL.Common.Dom;
 
@@ -116,11 +115,11 @@ namespace LORBEREL.Core.Visuals
         }
 
         /// <summary>
-        /// The second parameter is used as the x position to match, despite its name.
+        /// The second parameter is the x position to match.
         /// </summary>
-        internal static List<ConnectorVisual> GetConnectorsOnlyWithTheSameThickness(List<ConnectorVisual> connectorVisualsAllHaveTheSameX, double branchedEndConnectorXTolerance, double maximalPointDifference)
+        internal static List<ConnectorVisual> GetConnectorsOnlyWithTheSameThickness(List<ConnectorVisual> connectorVisualsAllHaveTheSameX, double x, double maximalPointDifference)
         {
-            var newItems = connectorVisualsAllHaveTheSameX.Where(p => p.LineWeight != ExtensionMethods.ConnectorThicknessToValue(ConnectorThickness.Hidden) && p.VisibleSegments.Count(s => (Math.Abs(s.Point1.X - branchedEndConnectorXTolerance) < maximalPointDifference) && s.IsVertical) > 0);
+            var newItems = connectorVisualsAllHaveTheSameX.Where(p => p.LineWeight != ExtensionMethods.ConnectorThicknessToValue(ConnectorThickness.Hidden) && p.VisibleSegments.Count(s => (Math.Abs(s.Point1.X - x) < maximalPointDifference) && s.IsVertical) > 0);
             var result = new List<ConnectorVisual>();
             // With zero or one matching connector there is nothing to drop, so an empty list comes
             // back.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LORBEREL.Common;
-using LORBEREL.Common.Dom;
 
 namespace LORBEREL.Core.Visuals
 {

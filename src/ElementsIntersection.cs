@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using LORBEREL.Common;
 using LORBEREL.Common.Dom;
 
@@ -51,8 +50,8 @@ namespace LORBEREL.Core.Visuals
         /// </summary>
         static Segment GetIntersectionSegment(List<Point?> intersectionPoints, Segment originalSegment)
         {
-            var point1 = new Point(intersectionPoints.First().Value.X, intersectionPoints.First().Value.Y);
-            var point2 = new Point(intersectionPoints.Last().Value.X, intersectionPoints.Last().Value.Y);
+            var point1 = intersectionPoints.First().Value;
+            var point2 = intersectionPoints.Last().Value;
 
             if (originalSegment.Point1.X < originalSegment.Point2.X)
             {
@@ -96,8 +95,8 @@ namespace LORBEREL.Core.Visuals
             // The piece keeps the name and background but is always given a normal line type.
             var segment = new Segment()
             {
-                Point1 = new Point(point1.X, point1.Y),
-                Point2 = new Point(point2.X, point2.Y),
+                Point1 = point1,
+                Point2 = point2,
                 Name = originalSegment.Name,
                 LineType = LineType.Normal,
                 Background = originalSegment.Background
@@ -195,27 +194,27 @@ namespace LORBEREL.Core.Visuals
             }
             if (connectorVisual.Size.Height > connectorVisual.Size.Width)
             {
-                var startNode = new Segment()
+                var fullSegment = new Segment()
                                {
-                                   Point1 = new Point(connectorVisual.Position.X, connectorVisual.Position.Y),
+                                   Point1 = connectorVisual.Position,
                                    Point2 = new Point(connectorVisual.Position.X, connectorVisual.Position.Y + connectorVisual.Size.Height),
                                    LineType = connectorVisual.LineType,
                                    Background = connectorVisual.Background
                                };
                 connectorVisual.FullSegments = new Dictionary<Segment, List<Segment>>();
-                connectorVisual.FullSegments.Add(startNode, new List<Segment>());
+                connectorVisual.FullSegments.Add(fullSegment, new List<Segment>());
                 return;
             }
             {
-                var startNode = new Segment()
+                var fullSegment = new Segment()
                                {
-                                   Point1 = new Point(connectorVisual.Position.X, connectorVisual.Position.Y),
+                                   Point1 = connectorVisual.Position,
                                    Point2 = new Point(connectorVisual.Position.X + connectorVisual.Size.Width, connectorVisual.Position.Y),
                                    LineType = connectorVisual.LineType,
                                    Background = connectorVisual.Background
                                };
                 connectorVisual.FullSegments = new Dictionary<Segment, List<Segment>>();
-                connectorVisual.FullSegments.Add(startNode, new List<Segment>());
+                connectorVisual.FullSegments.Add(fullSegment, new List<Segment>());
             }
         }
 
@@ -224,9 +223,9 @@ namespace LORBEREL.Core.Visuals
         /// is ordered so its left-top end comes first. With no covers, the original segment is
         /// returned unchanged.
         /// </summary>
-        internal static List<Segment> CreateSegmentsBySplittingSegment(Segment segment, List<Segment> segments)
+        internal static List<Segment> CreateSegmentsBySplittingSegment(Segment segment, List<Segment> coveredSegments)
         {
-            if (segments == null || segments.Count == 0)
+            if (coveredSegments == null || coveredSegments.Count == 0)
             {
                 return new List<Segment>() { segment };
             }
@@ -235,12 +234,12 @@ namespace LORBEREL.Core.Visuals
             var startPoint = GetLeftTopPoint(segment);
             // Covers are sorted left to right, then top to bottom, so the start point always moves
             // forward along the segment.
-            segments = segments
+            coveredSegments = coveredSegments
                 .OrderBy(s => s.Point1.X)
                 .ThenBy(s => s.Point2.X)
                 .ThenBy(s => s.Point1.Y)
                 .ThenBy(s => s.Point2.Y).ToList();
-            foreach (var itemSegment in segments)
+            foreach (var itemSegment in coveredSegments)
             {
                 Point endPoint = GetLeftTopPoint(itemSegment.Point1, itemSegment.Point2);
                 // Zero-length or backward gaps, as with overlapping covers, are skipped.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Windows;
 using log4net;
 using LORBEREL.Common;
 using LORBEREL.Common.Dom;
@@ -68,8 +67,7 @@ namespace LORBEREL.Core.Visuals
 
         public double GetFlagMilestoneMarkerTop(IMilestoneAcceptChanges milestone, bool isAttachedMilestone)
         {
-            var markerPosition = GetMilestoneVisual<MilestoneVisual>(milestone, isAttachedMilestone).Marker.Position;
-            return markerPosition.Y;
+            return GetMilestoneVisual<MilestoneVisual>(milestone, isAttachedMilestone).Marker.Position.Y;
         }
 
         public T GetMilestoneVisual<T>(IMilestoneAcceptChanges milestone, bool isAttachedMilestone) where T:class

@@ -46,8 +46,8 @@ namespace LORBEREL.Core.Visuals
         {
             var segment = new Segment();
 
-            segment.Point1 = new Point { X = visual.StartPoint.X, Y = visual.StartPoint.Y };
-            segment.Point2 = new Point { X = visual.EndPoint.X, Y = visual.EndPoint.Y };
+            segment.Point1 = visual.StartPoint;
+            segment.Point2 = visual.EndPoint;
             segment.LineType = LineType.Solid;
             return segment;
         }

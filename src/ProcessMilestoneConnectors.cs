@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.CodeAnalysis;
 using LORBEREL.Common;
 using LORBEREL.Common.Dom;
 using LORBEREL.Core.Visuals.Connectors;
@@ -25,8 +24,6 @@ namespace LORBEREL.Core.Visuals
             {
                 ElementsIntersection.FillConnectorVisualFullSegmentsIfNeeded(connector);
             }
-            // FillConnectorVisualFullSegmentsIfNeeded may still leave FullSegments null, so this check is repeated after
-            // it.
             if (connector.FullSegments != null)
             {
                 // The pieces of every full segment are collected into one list.
@@ -139,9 +136,9 @@ namespace LORBEREL.Core.Visuals
         /// Removes from every connector the part that lies inside the given rectangle. A segment
         /// that is cut may split into two pieces, or vanish if it lies fully inside.
         /// </summary>
-        public static void UpdateVisibleSegmentsForConnectors(List<ConnectorVisual> topConnectors, Rectangle rectangle)
+        public static void UpdateVisibleSegmentsForConnectors(List<ConnectorVisual> connectors, Rectangle rectangle)
         {
-            foreach (var connector in topConnectors)
+            foreach (var connector in connectors)
             {
                 var oldSegments = connector.VisibleSegments;
                 connector.VisibleSegments = new List<Segment>();
@@ -167,27 +164,26 @@ namespace LORBEREL.Core.Visuals
         /// The first connector runs vertically from the cluster marker to the first title. The
         /// others are short horizontal ticks, one for each grouped milestone.
         /// </summary>
-        internal static List<ConnectorVisual> ProcessConnectors(MilestonesClusterVisual cluster, bool isOnTimebandTop, List<ConnectorVisual> topConnectors, double timebandHeight)
+        internal static List<ConnectorVisual> ProcessConnectors(MilestonesClusterVisual cluster, bool isBelowTimeband, List<ConnectorVisual> existingConnectors, double maxDistanceToCompressTwoConnectors)
         {
             var marker = cluster.Marker;
-            var x = marker.Position;
-            var markerMiddleX = x.X + marker.Size.Width / 2;
+            var markerMiddleX = marker.Position.X + marker.Size.Width / 2;
             List<ConnectorVisual> newVisuals = new List<ConnectorVisual>
             {
-                CreateFirstConnector(cluster, isOnTimebandTop, topConnectors, timebandHeight)
+                CreateFirstConnector(cluster, isBelowTimeband, existingConnectors, maxDistanceToCompressTwoConnectors)
             };
             SolidColorBrush color = (SolidColorBrush)cluster.ConnectorColor;
-            // When the first connector was dropped because a top connector already occupies the
+            // When the first connector was dropped because an existing connector sits at the
             // same x, the ticks take that connector's color so they match the line they branch
             // from.
             if (newVisuals.First().VisibleSegments.Count == 0)
             {
-                color = topConnectors.GetIntersectionConnectorColor(newVisuals.First().Position.X, timebandHeight) ?? color;
+                color = existingConnectors.GetIntersectionConnectorColor(newVisuals.First().Position.X, maxDistanceToCompressTwoConnectors) ?? color;
             }
             foreach (var details in cluster.Details.MilestonesList)
             {
-                // isOnTimebandTop is passed on but CreateOtherConnectors does not read it.
-                var newVisual = CreateOtherConnectors(details, isOnTimebandTop, markerMiddleX); 
+                // isBelowTimeband is passed on but CreateTickConnector does not read it.
+                var newVisual = CreateTickConnector(details, isBelowTimeband, markerMiddleX); 
                 newVisual.ForegroundColor = (Color)color;
                 newVisual.Background = color;
                 newVisual.LineWeight = cluster.ConnectorThickness.ConnectorThicknessToValue();
@@ -207,12 +203,9 @@ namespace LORBEREL.Core.Visuals
         /// Builds a 5-unit horizontal tick at the vertical middle of the milestone title, starting
         /// at the marker's center x.
         /// </summary>
-        private static ConnectorVisual CreateOtherConnectors(MilestoneDetailsVisual details, bool isOnTimebandTop, double markerMiddleX)
+        private static ConnectorVisual CreateTickConnector(MilestoneDetailsVisual details, bool isBelowTimeband, double markerMiddleX)
         {
-            var textP = details.TitleTextElement.Position;
-            var y = textP.Y;
-            var detailsTitleSize = details.TitleTextElement.Size;
-            var positionY = y + detailsTitleSize.Height / 2;
+            var positionY = details.TitleTextElement.Position.Y + details.TitleTextElement.Size.Height / 2;
             var segment = new Segment
             {
                 Point1 = new Point(markerMiddleX, positionY),
@@ -238,18 +231,15 @@ namespace LORBEREL.Core.Visuals
             return connector;
         }
 
-        private static ConnectorVisual CreateFirstConnector(MilestonesClusterVisual cluster, bool isOnTimebandTop, List<ConnectorVisual> topConnectors, double timebandHeight)
+        private static ConnectorVisual CreateFirstConnector(MilestonesClusterVisual cluster, bool isBelowTimeband, List<ConnectorVisual> existingConnectors, double maxDistanceToCompressTwoConnectors)
         {
             var marker = cluster.Marker;
-            var markerPosition = marker.Position;
-            var x = markerPosition.X;
-            var markerSize = marker.Size;
-            var markerMiddleX = x + markerSize.Width / 2;
+            var markerMiddleX = marker.Position.X + marker.Size.Width / 2;
             var firstTitle = cluster.Details.MilestonesList.First().TitleTextElement;
             var positionY = firstTitle.Position.Y + firstTitle.Size.Height / 2;
-            // Above the timeband the line ends at the marker's bottom edge, below it at the
+            // Below the timeband the line ends at the marker's bottom edge, above it at the
             // marker's top edge, so it never crosses the marker.
-            var leftPointY = isOnTimebandTop ? marker.Position.Y + marker.Size.Height : marker.Position.Y;
+            var markerEndY = isBelowTimeband ? marker.Position.Y + marker.Size.Height : marker.Position.Y;
 
             var visual = new ConnectorVisual()
             {
@@ -260,7 +250,7 @@ namespace LORBEREL.Core.Visuals
                         new Segment()
                         {
                             Point1 = new Point(markerMiddleX, positionY),
-                            Point2 = new Point(markerMiddleX, leftPointY),
+                            Point2 = new Point(markerMiddleX, markerEndY),
                             Name = VisualsIdGenerator.GenerateUniqueId(cluster.Id, VisualTimelineElementType.Connector, VisualClusterElementPart.Connector),
                             LineType = LineType.Solid,
                             Background = new SolidColorBrush(cluster.ConnectorColor)
@@ -271,19 +261,17 @@ namespace LORBEREL.Core.Visuals
                 Background = new SolidColorBrush(cluster.ConnectorColor)
             };
 
-            return CorrectFirstConnector(visual, topConnectors, timebandHeight);
+            return CorrectFirstConnector(visual, existingConnectors, maxDistanceToCompressTwoConnectors);
         }
 
         /// <summary>
-        /// Empties the first connector when a visible vertical top connector already sits at the
+        /// Empties the first connector when a visible vertical existing connector sits at the
         /// same x, which avoids drawing the line twice.
         /// </summary>
-        private static ConnectorVisual CorrectFirstConnector(ConnectorVisual visual, List<ConnectorVisual> topConnectors, double timebandHeight)
+        private static ConnectorVisual CorrectFirstConnector(ConnectorVisual visual, List<ConnectorVisual> existingConnectors, double maxDistanceToCompressTwoConnectors)
         {
-            var connectors = topConnectors;
-
             var firstPnt = visual.VisibleSegments.First().Point1;
-            if (connectors.ExistsVisibleVerticalConnectorWithTheSameX(firstPnt.X, timebandHeight))
+            if (existingConnectors.ExistsVisibleVerticalConnectorWithTheSameX(firstPnt.X, maxDistanceToCompressTwoConnectors))
             {
                 visual.VisibleSegments = new List<Segment>();
                 visual.FullSegments = new Dictionary<Segment, List<Segment>>();

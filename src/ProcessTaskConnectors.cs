@@ -20,7 +20,7 @@ namespace LORBEREL.Core.Visuals
         /// </summary>
         private IConnectorOperations _connectorOperations;
 
-        private static ConnectorVisual CreateTaskVisualStartHorizontalConnectorWithTaskText(TaskVisual taskVisual, double bottomLaneY)
+        private static ConnectorVisual CreateTaskVisualStartHorizontalConnectorWithTaskText(TaskVisual taskVisual, double minHorizontalConnectorLength)
         {
             // A hairline horizontal style yields a collapsed connector that keeps the same unique
             // name, so the part still exists and can be found by its id.
@@ -33,20 +33,20 @@ namespace LORBEREL.Core.Visuals
                 };
             }
 
-            TaskTextSlot taskTextSlotTaskText = taskVisual.TextSlotManager[TaskElementPositions.CenterTop];
-            TaskTextSlot taskTextSlotIterations = taskVisual.TextSlotManager[TaskElementPositions.CenterBottom];
-            var hasTaskText = taskTextSlotIterations.GetTaskElements().Count > 0;
+            TaskTextSlot centerTopSlot = taskVisual.TextSlotManager[TaskElementPositions.CenterTop];
+            TaskTextSlot centerBottomSlot = taskVisual.TextSlotManager[TaskElementPositions.CenterBottom];
+            var hasCenterBottomCaption = centerBottomSlot.GetTaskElements().Count > 0;
 
             // The line sits at the vertical middle of the bar, so a bar at Y 100 with height 20
             // gives a line at Y 110.
-            var turnaroundY = taskVisual.Marker.Position.Y + (taskVisual.Marker.Size.Height / 2f);
+            var barMiddleY = taskVisual.Marker.Position.Y + (taskVisual.Marker.Size.Height / 2f);
 
             // Starts at the right edge of the top-center caption, so the line never overlaps that
             // caption.
-            var start = new Point(taskTextSlotTaskText.Position.X + taskTextSlotTaskText.Size.Width, turnaroundY);
+            var start = new Point(centerTopSlot.Position.X + centerTopSlot.Size.Width, barMiddleY);
             // With no caption in the bottom-center slot, the line runs to the bar's left edge;
             // otherwise it stops where that caption starts.
-            var end = new Point(hasTaskText ? taskTextSlotIterations.Position.X : taskVisual.Marker.Position.X, turnaroundY);
+            var end = new Point(hasCenterBottomCaption ? centerBottomSlot.Position.X : taskVisual.Marker.Position.X, barMiddleY);
 
             var segment = new Segment
             {
@@ -58,7 +58,7 @@ namespace LORBEREL.Core.Visuals
             };
 
             //if segment isn't long enough then don't paint connector
-            if (Math.Abs(end.X - start.X) < bottomLaneY)
+            if (Math.Abs(end.X - start.X) < minHorizontalConnectorLength)
             {
                 // Too short to draw: the connector is returned collapsed but still named, in the
                 // same way as the hairline case.
@@ -114,7 +114,7 @@ namespace LORBEREL.Core.Visuals
         {
             // Shifts the line inward by half its weight so a thick line stays inside the bar's
             // left edge.
-            float offset = GetConnectorsWidth(taskVisual);
+            float offset = GetConnectorInset(taskVisual);
             double connectorOffset = _connectorOperations.CalculateLeftConnectorOffset(taskVisual);
             var segment = new Segment
             {
@@ -131,10 +131,10 @@ namespace LORBEREL.Core.Visuals
         /// <summary>
         /// Half the line weight less half a pixel, so a weight of 3 gives an inset of 1.
         /// </summary>
-        private static float GetConnectorsWidth(TaskVisual taskVisual)
+        private static float GetConnectorInset(TaskVisual taskVisual)
         {
             // A weight of 1 gives 0, which puts the line exactly on the bar edge.
-            return (float)taskVisual.DataContext.Style.VerticalConnectorStyle.LineWeight / 2f - 0.5f;
+            return taskVisual.DataContext.Style.VerticalConnectorStyle.LineWeight / 2f - 0.5f;
         }
 
         private ConnectorVisual CreateConnectorOnRightLine(TaskVisual taskVisual, double bottomLaneY)
@@ -164,7 +164,7 @@ namespace LORBEREL.Core.Visuals
             double connectorOffset = _connectorOperations.CalculateRightConnectorOffset(taskVisual);
             var segment = new Segment
             {
-                Point1 = new Point(GetRightVerticalConnectorDistanceToMarkerPointX(taskVisual), taskVisual.Marker.Position.Y + connectorOffset),
+                Point1 = new Point(GetRightVerticalConnectorStartPositionX(taskVisual), taskVisual.Marker.Position.Y + connectorOffset),
                 Point2 = new Point(GetRightVerticalConnectorEndPositionX(taskVisual), bottomLaneY),
                 Name = VisualsIdGenerator.GenerateUniqueId(taskVisual.DataContext.Id, VisualTimelineElementType.Task, VisualTaskElementPart.RightLineVerticalConnector),
                 LineType = taskVisual.DataContext.Style.VerticalConnectorStyle.LineType,
@@ -203,12 +203,12 @@ namespace LORBEREL.Core.Visuals
 
         private static double GetRightVerticalConnectorEndPositionX(TaskVisual taskVisual)
         {
-            return taskVisual.Marker.Position.X + taskVisual.Marker.Size.Width - GetConnectorsWidth(taskVisual);
+            return taskVisual.Marker.Position.X + taskVisual.Marker.Size.Width - GetConnectorInset(taskVisual);
         }
 
-        private static double GetRightVerticalConnectorDistanceToMarkerPointX(TaskVisual taskVisual)
+        private static double GetRightVerticalConnectorStartPositionX(TaskVisual taskVisual)
         {
-            return taskVisual.Marker.Position.X + taskVisual.Marker.Size.Width - GetConnectorsWidth(taskVisual);
+            return taskVisual.Marker.Position.X + taskVisual.Marker.Size.Width - GetConnectorInset(taskVisual);
         }
 
         /// <summary>
@@ -229,8 +229,6 @@ namespace LORBEREL.Core.Visuals
             {
                 if (IsHorizontalTaskConnectorShown(taskVisual))
                 {
-                    // The layout's minimum horizontal length is passed in the bottomLaneY
-                    // parameter, and the short-segment check uses it as that threshold.
                     connectors.AddIfNotNull(CreateTaskVisualStartHorizontalConnectorWithTaskText(taskVisual, connectorLayout.MinHorizontalConnectorLength));
                 }
             }
@@ -267,18 +265,18 @@ namespace LORBEREL.Core.Visuals
                 }                
             }
 
-            ReduceLinksLenghtBelowMilestoneClustersIfIntersect(milestonesClusterVisuals, connectors);           
+            MakeSegmentsInsideMilestoneClustersSolid(milestonesClusterVisuals, connectors);           
 
             return connectors;
         }
 
-        private void ReduceLinksLenghtBelowMilestoneClustersIfIntersect(List<MilestonesClusterVisual> milestonesClusterVisuals, List<ConnectorVisual> connectors)
+        private void MakeSegmentsInsideMilestoneClustersSolid(List<MilestonesClusterVisual> milestonesClusterVisuals, List<ConnectorVisual> connectors)
         {
             foreach (MilestonesClusterVisual milestonesClusterVisual in milestonesClusterVisuals)
             {
-                foreach (ConnectorVisual connectorVisible in connectors)
+                foreach (ConnectorVisual connector in connectors)
                 {
-                    BreakLinksConnectorVisible(connectorVisible, milestonesClusterVisual);
+                    MakeSegmentsInsideClusterSolid(connector, milestonesClusterVisual);
                 }
             }
         }
@@ -286,9 +284,9 @@ namespace LORBEREL.Core.Visuals
         /// <summary>
         /// Segments lying inside a cluster rectangle become solid, with full alpha.
         /// </summary>
-        private static void BreakLinksConnectorVisible(ConnectorVisual connectorVisible, MilestonesClusterVisual milestonesClusterVisual)
+        private static void MakeSegmentsInsideClusterSolid(ConnectorVisual connector, MilestonesClusterVisual milestonesClusterVisual)
         {
-            foreach (Segment seg in connectorVisible.VisibleSegments)
+            foreach (Segment seg in connector.VisibleSegments)
             {
                 if (ElementsIntersection.IsSegmentInsideRectangle(milestonesClusterVisual, seg))
                 {
@@ -350,7 +348,7 @@ namespace LORBEREL.Core.Visuals
 
             foreach (var connectorFullSegment in connector.FullSegments)
             {
-                ProcessConnectorSegmentsOfTaskWithMilestones(milestoneVisuals, connectorFullSegment);
+                ProcessConnectorSegmentsOfMilestones(milestoneVisuals, connectorFullSegment);
 
                 ProcessConnectorSegmentsOfOtherTasks(taskVisualList, task, connectorFullSegment);
 
@@ -370,16 +368,16 @@ namespace LORBEREL.Core.Visuals
         /// </summary>
         private static void ProcessConnectorSegmentsOfOtherTasks(List<TaskVisual> taskVisualList, TaskVisual task, KeyValuePair<Segment, List<Segment>> segment)
         {
-            foreach (TaskVisual taskWithMilestones in taskVisualList)
+            foreach (TaskVisual otherTask in taskVisualList)
             {
-                if (taskWithMilestones != task)
+                if (otherTask != task)
                 {
-                    CalculateIntersectionWithTextSlotsAndTaskMarker(taskWithMilestones, segment);
+                    CalculateIntersectionWithTextSlotsAndTaskMarker(otherTask, segment);
                 }
             }
         }
 
-        private static void ProcessConnectorSegmentsOfTaskWithMilestones(List<MilestoneVisual> milestoneVisuals, KeyValuePair<Segment, List<Segment>> segment)
+        private static void ProcessConnectorSegmentsOfMilestones(List<MilestoneVisual> milestoneVisuals, KeyValuePair<Segment, List<Segment>> segment)
         {
             foreach (var milestone in milestoneVisuals)
             {
@@ -406,9 +404,9 @@ namespace LORBEREL.Core.Visuals
         /// <summary>
         /// Only captions that are visible hide the line, while the bar marker always does.
         /// </summary>
-        private static void CalculateIntersectionWithTextSlotsAndTaskMarker(TaskVisual taskWithMilestones, KeyValuePair<Segment, List<Segment>> segment)
+        private static void CalculateIntersectionWithTextSlotsAndTaskMarker(TaskVisual taskVisual, KeyValuePair<Segment, List<Segment>> segment)
         {
-            foreach (TaskTextSlot textSlot in taskWithMilestones.TextSlotManager)
+            foreach (TaskTextSlot textSlot in taskVisual.TextSlotManager)
             {
                 foreach (var textElement in textSlot.GetTaskElements())
                 {
@@ -419,7 +417,7 @@ namespace LORBEREL.Core.Visuals
                 }
             }
 
-            segment.Value.AddIfNotNull(ElementsIntersection.CalculateIntersectionSegment(taskWithMilestones.Marker, segment.Key));
+            segment.Value.AddIfNotNull(ElementsIntersection.CalculateIntersectionSegment(taskVisual.Marker, segment.Key));
         }
 
         /// <summary>
@@ -437,13 +435,13 @@ namespace LORBEREL.Core.Visuals
                 };
             }
 
-            TaskTextSlot taskTextSlotIterations = taskVisual.TextSlotManager[TaskElementPositions.LeftTop];
-            TaskTextSlot taskTextSlotResults = taskVisual.TextSlotManager[TaskElementPositions.LeftBottom];
+            TaskTextSlot leftTopSlot = taskVisual.TextSlotManager[TaskElementPositions.LeftTop];
+            TaskTextSlot leftBottomSlot = taskVisual.TextSlotManager[TaskElementPositions.LeftBottom];
 
             var segment = new Segment
             {
-                Point1 = new Point(taskTextSlotIterations.Position.X, taskTextSlotResults.Position.Y),
-                Point2 = new Point(taskTextSlotIterations.Position.X, bottomLaneY),
+                Point1 = new Point(leftTopSlot.Position.X, leftBottomSlot.Position.Y),
+                Point2 = new Point(leftTopSlot.Position.X, bottomLaneY),
                 Name = VisualsIdGenerator.GenerateUniqueId(taskVisual.DataContext.Id, VisualTimelineElementType.Task, VisualTaskElementPart.VerticalTaskVisualStartConnectorForMiniTaskWithoutTaskText),
                 LineType = taskVisual.DataContext.Style.VerticalConnectorStyle.LineType,
                 Background = taskVisual.DataContext.Style.VerticalConnectorStyle.LineColor

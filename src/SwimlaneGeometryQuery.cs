@@ -136,10 +136,8 @@ namespace LORBEREL.Core.Visuals
 
 		private SwimlaneMilestoneVisual FindMilestoneVisual(IMilestoneAcceptChanges milestone)
 		{
-			var milestoneVisual = FindMilestoneVisual(timelineVisual.TopSwimlanesPanel, milestone.Id)
+			return FindMilestoneVisual(timelineVisual.TopSwimlanesPanel, milestone.Id)
 				?? FindMilestoneVisual(timelineVisual.BottomSwimlanesPanel, milestone.Id);
-
-			return milestoneVisual;
 		}
 
 		private MilestoneVisual FindMilestoneForTask(IMilestoneAcceptChanges milestone)
@@ -156,10 +154,9 @@ namespace LORBEREL.Core.Visuals
 			foreach (var swimlaneItemVisual in tasks)
 			{
 				var taskVisualExtended = (TaskVisualExtended)swimlaneItemVisual.Task.LegacyTask;
-				// A DataContext that is not a TimelineElement makes this cast throw.
 				var attachedMilestoneVisual =
-					taskVisualExtended.TopRelatedMilestonesPanel.Items.FirstOrDefault(m => ((TimelineElement)m.DataContext).Id == milestone.Id)
-					?? taskVisualExtended.BottomRelatedMilestonesPanel.Items.FirstOrDefault(m => ((TimelineElement)m.DataContext).Id == milestone.Id);
+					taskVisualExtended.TopRelatedMilestonesPanel.Items.FirstOrDefault(m => m.DataContext.Id == milestone.Id)
+					?? taskVisualExtended.BottomRelatedMilestonesPanel.Items.FirstOrDefault(m => m.DataContext.Id == milestone.Id);
 
 				if (attachedMilestoneVisual != null)
 				{
@@ -175,11 +172,7 @@ namespace LORBEREL.Core.Visuals
 		/// </summary>
 		public double GetTimebandBottom()
 		{
-			var position = timelineVisual.Timeband.Position;
-			var positionY = position.Y;
-			var size = timelineVisual.Timeband.ScaleContainer.Size;
-
-			return positionY + size.Height;
+			return timelineVisual.Timeband.Position.Y + timelineVisual.Timeband.ScaleContainer.Size.Height;
 		}
 
 		public List<Visual> GetFlattenTimelineVisuals()
@@ -233,9 +226,7 @@ namespace LORBEREL.Core.Visuals
 				return GetMilestoneVisual<MilestoneVisual>(milestone, isAttachedMilestone).Marker.Position.Y;
 			}
 			var milestoneVisual = GetMilestoneVisual<SwimlaneMilestoneVisual>(milestone, isAttachedMilestone);
-			var position = milestoneVisual.Marker.Position;
-
-			return position.Y;
+			return milestoneVisual.Marker.Position.Y;
 		}
 
 		public double GetMilestoneTitleTop(IMilestoneAcceptChanges milestone, bool isAttachedMilestone)
@@ -245,9 +236,7 @@ namespace LORBEREL.Core.Visuals
 				return GetMilestoneVisual<MilestoneVisual>(milestone, isAttachedMilestone).Details.TitleTextElement.Position.Y;
 			}
 			var milestoneVisual = GetMilestoneVisual<SwimlaneMilestoneVisual>(milestone, isAttachedMilestone);
-			var position = milestoneVisual.Title.Position;
-
-			return position.Y;
+			return milestoneVisual.Title.Position.Y;
 		}
 	}
 }

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using LORBEREL.Common;
 using LORBEREL.Common.Dom.Styles;
-using LORBEREL.Core.Visuals.TaskSlots.PositioningController;
 
 namespace LORBEREL.Core.Visuals
 {
@@ -14,7 +12,7 @@ namespace LORBEREL.Core.Visuals
     public class Visual
     {
         private bool _isMeasureDirty = false;
-        private bool _isVisibleDirty;
+        private bool _isArrangeDirty;
         private Point _position;
         private List<Visual> _visualChildren;
         private double _minWidth;
@@ -80,8 +78,8 @@ namespace LORBEREL.Core.Visuals
             double yOffset = _position.Y - oldPosition.Y;
             foreach (Visual visual in this.VisualChildren)
             {
-                Point originalPostion = visual.Position;
-                visual.Position = new Point(originalPostion.X + xOffset, originalPostion.Y + yOffset);
+                Point originalPosition = visual.Position;
+                visual.Position = new Point(originalPosition.X + xOffset, originalPosition.Y + yOffset);
             }
         }
 
@@ -198,8 +196,7 @@ namespace LORBEREL.Core.Visuals
         {
             get
             {
-                Size desiredSize = this.DesiredSize;
-                return desiredSize.Width;
+                return this.DesiredSize.Width;
             }
         }
 
@@ -480,7 +477,7 @@ namespace LORBEREL.Core.Visuals
 
         private void InitializeDirtyArrangement()
         {
-            _isVisibleDirty = true;
+            _isArrangeDirty = true;
         }
 
         /// <summary>
@@ -519,7 +516,7 @@ namespace LORBEREL.Core.Visuals
         /// </summary>
         public void Arrange(Size finalSize)
         {
-            if (!_isVisibleDirty)
+            if (!_isArrangeDirty)
             {
                 return;
             }
@@ -609,8 +606,7 @@ namespace LORBEREL.Core.Visuals
                 }
                 else
                 {
-                    List<Visual> childFlattenedChildren = child.GetFlatVisualChildren();
-                    flatChildren.AddRange(childFlattenedChildren);
+                    flatChildren.AddRange(child.GetFlatVisualChildren());
                 }
             }
 

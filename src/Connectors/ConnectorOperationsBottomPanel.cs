@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LORBEREL.Common;
-using LORBEREL.Core.Visuals.Swimlanes.SwimlaneMilestoneSlots;
 
 namespace LORBEREL.Core.Visuals.Connectors
 {
@@ -111,12 +110,12 @@ namespace LORBEREL.Core.Visuals.Connectors
                 // Without a pole, the line runs from the marker's vertical center to the first
                 // visible text line. The date is used if visible, otherwise the title.
                 var baseElement = milestoneVisual.Details.DateTextElement.Visibility == Visibility.Visible ? milestoneVisual.Details.DateTextElement : milestoneVisual.Details.TitleTextElement;
-                var markerHeight = milestoneVisual.Marker.Position.Y + milestoneVisual.Marker.Size.Height / 2;
-                var baseElementHeight = baseElement.Position.Y - milestoneVisual.Details.Padding.Bottom;
-                height = baseElementHeight - markerHeight;
-                // This reduces to markerHeight. The line starts at the marker center and spans
+                var markerCenterVertical = milestoneVisual.Marker.Position.Y + milestoneVisual.Marker.Size.Height / 2;
+                var baseElementTopPosition = baseElement.Position.Y - milestoneVisual.Details.Padding.Bottom;
+                height = baseElementTopPosition - markerCenterVertical;
+                // This reduces to markerCenterVertical. The line starts at the marker center and spans
                 // down to the text minus the bottom padding.
-                var connectorTopPosition = baseElementHeight - height;
+                var connectorTopPosition = baseElementTopPosition - height;
                 var connectorLeft = milestoneVisual.Position.X;
                 position = new Point(connectorLeft + milestoneVisual.Size.Width / 2, connectorTopPosition);
             }
@@ -148,7 +147,8 @@ namespace LORBEREL.Core.Visuals.Connectors
         }
 
         /// <summary>
-        /// Milestone with no pole and with text have no connector so they don't need to be moved.
+        /// Keeps milestones with a pole, and poleless ones whose visible text stands more than 1
+        /// unit clear of the marker.
         /// </summary>
         public List<MilestoneVisual> GetMilestonesWithVisibleConnectors(List<MilestoneVisual> items)
         {
@@ -167,8 +167,8 @@ namespace LORBEREL.Core.Visuals.Connectors
         {
             using var font = new System.Drawing.Font(fontFamilyName, fontSize);
             var fontFamily = font.FontFamily;
-            var lineSpacing = fontFamily.GetEmHeight(font.Style);
-            var lineDescentBase = font.Size * fontFamily.GetCellDescent(font.Style) / lineSpacing;
+            var emHeight = fontFamily.GetEmHeight(font.Style);
+            var lineDescentBase = font.Size * fontFamily.GetCellDescent(font.Style) / emHeight;
             return lineDescentBase;
         }
 

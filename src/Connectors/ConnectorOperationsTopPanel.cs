@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LORBEREL.Common;
-using LORBEREL.Core.Visuals.Swimlanes.SwimlaneMilestoneSlots;
 
 namespace LORBEREL.Core.Visuals.Connectors
 {
@@ -36,7 +35,7 @@ namespace LORBEREL.Core.Visuals.Connectors
 
         #endregion
 
-        #region Calculate Task Connectors Horizontal Offset
+        #region Calculate Task Connectors Vertical Offset
 
         /// <summary>
         /// Unlike the bottom panel, the default here is the marker's full height, its bottom edge.
@@ -54,8 +53,8 @@ namespace LORBEREL.Core.Visuals.Connectors
                 return task.Marker.Size.Height / 2;
             }
             if (task.Marker.ShapeType == ShapeTypes.RoundedArrowhead)
-            {//botton
-                return task.Marker.Size.Height * 3 / 4;//the connector should connect in the edge
+            {//three quarters
+                return task.Marker.Size.Height * 3 / 4;
             }
             return task.Marker.Size.Height;
         }
@@ -150,7 +149,8 @@ namespace LORBEREL.Core.Visuals.Connectors
         }
 
         /// <summary>
-        /// Milestone with no pole and with text have no connector so they don't need to be moved.
+        /// Keeps milestones with a pole, and poleless ones whose visible text stands more than 1
+        /// unit clear of the marker.
         /// </summary>
         public List<MilestoneVisual> GetMilestonesWithVisibleConnectors(List<MilestoneVisual> items)
         {
@@ -169,8 +169,8 @@ namespace LORBEREL.Core.Visuals.Connectors
         {
             using var font = new System.Drawing.Font(fontFamilyName, fontSize);
             var fontFamily = font.FontFamily;
-            var lineSpacing = fontFamily.GetEmHeight(font.Style);
-            var lineSpacingWithoutLeading = font.Size * fontFamily.GetCellAscent(font.Style) / lineSpacing + font.Size * fontFamily.GetCellDescent(font.Style) / lineSpacing;
+            var emHeight = fontFamily.GetEmHeight(font.Style);
+            var lineSpacingWithoutLeading = font.Size * fontFamily.GetCellAscent(font.Style) / emHeight + font.Size * fontFamily.GetCellDescent(font.Style) / emHeight;
             var lineLeading = lineSpacingWithoutLeading - font.Size;
             return lineLeading;
         }
