@@ -41,8 +41,8 @@ namespace LORBEREL.Core.Visuals
         /// </summary>
         public Visual()
         {
-            InitializeDirtyArrangement();
-            InitializeDirtyLayout();
+            MarkArrangeDirty();
+            MarkMeasureDirty();
             InitializeLayout();
         }
 
@@ -388,7 +388,7 @@ namespace LORBEREL.Core.Visuals
             _left = double.NaN;
         }
 
-        private void InitializeDirtyLayout()
+        private void MarkMeasureDirty()
         {
             _isMeasureDirty = true;
         }
@@ -458,7 +458,7 @@ namespace LORBEREL.Core.Visuals
                 DesiredSize = DesiredSizeWithinAvailableSize(availableSize);
             }
 
-            InitializeDirtyArrangement();
+            MarkArrangeDirty();
         }
 
         /// <summary>
@@ -475,7 +475,7 @@ namespace LORBEREL.Core.Visuals
                 measureSize.Height + Padding.Top + Padding.Bottom);
         }
 
-        private void InitializeDirtyArrangement()
+        private void MarkArrangeDirty()
         {
             _isArrangeDirty = true;
         }
