@@ -7,7 +7,7 @@ namespace LORBEREL.Schemas.Default6.AutomaticLayout
 {
     /// <summary>
     /// Like the far-edge controller, but here both Opposite and Hidden resolve to the far-left
-    /// rule, so a hidden element, like a far-left one, may only be a title.
+    /// rule, so Hidden, like Opposite, holds only a title.
     /// </summary>
     internal sealed class FarTaskPositionController : TaskElementPositioningControllerBase
     {
